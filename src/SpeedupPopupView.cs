@@ -1,0 +1,40 @@
+/// <summary>
+/// Speedup popup view.
+/// </summary>
+public class SpeedupPopupView : PopupBaseView
+{
+	///---------------------------------------------------------------------------------------------
+	// ON CLICK EVENT HANDLERS
+	///---------------------------------------------------------------------------------------------
+
+	/// <summary>
+	/// Executes the confirm clicked action.
+	/// </summary>
+	public void OnConfirmClicked()
+	{
+		// Guards against clicks that arrive after the popup has started closing, such as a double
+		// tap.
+		if (!PopupState.Closed)
+		{
+			((SpeedupPopupState)State).Confirm();
+		}
+	}
+
+	/// <summary>
+	/// Executes the cancel clicked action.
+	/// </summary>
+	public void OnCancelClicked()
+	{
+		if (!PopupState.Closed)
+		{
+			((SpeedupPopupState)State).Cancel();
+		}
+	}
+    /// <summary>
+    /// Receives the gold cost from SpeedupPopupState.Enter but currently displays nothing.
+    /// </summary>
+    public void UpdateInfo(string cost)
+    {
+    }
+
+}
