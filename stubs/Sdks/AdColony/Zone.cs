@@ -1,0 +1,7 @@
+// Stand-in for the AdColony SDK: the ad zone type that AdColonyProvider names (no members are called).
+namespace AdColony
+{
+    public class Zone
+    {
+    }
+}
