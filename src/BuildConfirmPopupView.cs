@@ -1,5 +1,4 @@
 using CIG.Translation;
-using IXBERO.Core.UI;
 using LanvoRix;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using LanvoRix;
-using CIGExpansions;
+using static CIGExpansions;
 using LanvoRix.Tracking;
 
 public class BuyExpansionPopupState : PopupBaseState

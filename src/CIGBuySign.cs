@@ -16,12 +16,12 @@ public class CIGBuySign : MonoBehaviour {
   /// </summary>
   public void Buy(decimal reward) {
     if (!_haveChest) return;
-    Singleton<GameState>.InstanceAs<CIGGameState>().UnprocessedChestGold += reward;
+    SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().UnprocessedChestGold += reward;
 
     if (this._sign != null) {
       this._sign.enabled = false;
     }
-    var simTimer = Singleton<TimerManager>.Instance.CreateClockTimer(DateTimeKind.Utc, TimeSpan.FromSeconds(15), _chest.Collect);
+    var simTimer = SingletonMonobehaviour<TimerManager>.Instance.CreateClockTimer(DateTimeKind.Utc, TimeSpan.FromSeconds(15), _chest.Collect);
     _chest.transform.parent = transform.parent;
     _chest.Init(reward, simTimer);
   }

@@ -1,9 +1,6 @@
 using IXBERO.Core;
 using IXBERO.Promo;
 using IXBERO.Storage;
-using IXBERO.Crypt;
-using IXBERO.Notifications;
-using IXBERO.Tournament;
 
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -16,7 +13,7 @@ using System.Collections.Generic;
 using CIG.Translation;
 using LanvoRix.Tracking;
 
-using ArabicSupport;
+using CIG.Translation.ArabicSupport;
 
 
 /// <summary>

@@ -92,7 +92,7 @@ public class CIGUnlockBuilding : CIGBuilding {
     return GameState.SpendCurrencies(UpgradeImmediatelyCost, delegate (bool succes, Currencies spent) {
       if (succes) {
         base.UpgradeImmediately();
-        Singleton<LanvoRix.GameStats>.InstanceAs<CIGGameStats>().AddGoldSpent_ImmediateBuild((int)spent.GetValue("Gold"));
+        SingletonMonobehaviour<LanvoRix.GameStats>.InstanceAs<CIGGameStats>().AddGoldSpent_ImmediateBuild((int)spent.GetValue("Gold"));
       }
     });
   }
@@ -201,9 +201,9 @@ public class CIGUnlockBuilding : CIGBuilding {
     }
     // An island that is not yet available gets a generic OK popup instead of the unlock popup.
     if (unlocksIsland.IsAvailable()) {
-      Singleton<PopupManager>.Instance.RequestPopup(new UnlockBuildingPopupRequest(this));
+      SingletonMonobehaviour<PopupManager>.Instance.RequestPopup(new UnlockBuildingPopupRequest(this));
     } else {
-      Singleton<PopupManager>.Instance.RequestPopup(GenericPopupRequest.GetOkPopup(CIG.Translation.Localization.Key("quanotro.coming"), CIG.Translation.Localization.Key("quanotro.coming")));
+      SingletonMonobehaviour<PopupManager>.Instance.RequestPopup(GenericPopupRequest.GetOkPopup(CIG.Translation.Localization.Key("quanotro.coming"), CIG.Translation.Localization.Key("quanotro.coming")));
     }
   }
   [SerializeField]

@@ -5,7 +5,6 @@ using LanvoRix;
 using CIG;
 using CIG.Translation;
 using IXBERO.Core;
-using IXBERO.Extensions;
 using Tweening;
 using CIGEnums;
 using Ease = Tweening.Ease;

@@ -4,7 +4,6 @@ using IXBERO.Core.Utilities;
 using IXBERO.Storage;
 using LanvoRix;
 using LanvoRix.Ads;
-using LanvoRix.Store;
 using LanvoRix.Tracking;
 using UnityEngine;
 

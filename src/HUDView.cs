@@ -5,7 +5,6 @@ using CIG;
 using CIG.Extensions;
 using CIG.Translation;
 using IXBERO.Core;
-using IXBERO.Extensions;
 using IXBERO.Scheduling;
 using IXBERO.Storage;
 using LanvoRix;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using IXBERO.Storage;
 using LanvoRix;
-using IXBERO.Event;
 using CIG.Translation;
 
 public class LevelGridTileIcon : GridTileIcon 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LanvoRix;
 using CIG;
 using CIG.Translation;
-using CIG.ParkingMiniGame;
 using UnityEngine.UI;
 using IXBERO.Core;
 using UnityEngine;
@@ -74,7 +73,7 @@ public class LevelUpPopupState : PopupBaseState
     public override void Enter(State oldState, bool openView)
     {
         base.Enter(oldState, openView);
-        Singleton<Tracking.Trackers>.Instance.Track(new Tracking.ScreenView("LevelUp"));
+        Singleton<LanvoRix.Tracking.Trackers>.Instance.Track(new LanvoRix.Tracking.ScreenView("LevelUp"));
         ChangeText();
     }
 

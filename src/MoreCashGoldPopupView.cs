@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IXBERO.Analytics;
 using IXBERO.Core;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,6 +1,5 @@
 using IXBERO.Promo;
 using LanvoRix;
-using IXBERO.Api;
 using IXBERO.Core;
 using UnityEngine;
 using UnityEngine.UI;

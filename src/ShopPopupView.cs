@@ -7,7 +7,6 @@ using LanvoRix;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using CIG.ThirdParty;
 
 /// <summary>
 /// Shop popup.

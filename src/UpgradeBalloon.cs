@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using IXBERO.Core.Utilities;
 using QUAMEZA.ExtensionMethods;
 using IXBERO.Core;

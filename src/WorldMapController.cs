@@ -6,7 +6,6 @@ using CIGEnums;
 using CIG.Translation;
 using IXBERO.Cloud;
 using IXBERO.Core;
-using IXBERO.Ninja;
 using IXBERO.Scheduling;
 using IXBERO.Storage;
 using LanvoRix;

@@ -3,7 +3,6 @@ using LanvoRix;
 using IXBERO.Core;
 using IXBERO.Scheduling;
 using CIG;
-using CIGBuildingStyles;
 
 namespace CIG
 {

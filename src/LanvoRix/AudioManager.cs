@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using IXBERO.Core;
-using IXBERO.DataCollection;
 using UnityEngine;
 using UnityEngine.UI;
 

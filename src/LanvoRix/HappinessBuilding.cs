@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using IXBERO.Extensions;
 using System;
 using CIG;
 using System.Linq;

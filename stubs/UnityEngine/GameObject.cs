@@ -103,6 +103,13 @@ namespace UnityEngine
                 }
                 return _transform;
             }
+            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type required in require.Types)
+                {
+                    if (required != null && GetComponent(required) == null && !required.IsAbstract) AddComponent(required);
+                }
+            }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.Attach(this);
             ComponentList.Add(c);

@@ -613,8 +613,8 @@ namespace IXBERO.Cloud {
 			if (jsonValue is Dictionary<string, object>) {
 				var jsonDict = (Dictionary<string, object>) jsonValue;
 				
-                var accountUuid = jsonDict.GetString("accountUuid");
-                var playerName = jsonDict.GetString("playerName");
+                var accountUuid = jsonDict.GetString("accountUuid", null);
+                var playerName = jsonDict.GetString("playerName", null);
                 // A missing "data" field falls back to an empty dictionary, so a friend always has
                 // a non-null game info map.
                 var gameInfo = GameInfoListFromJson(jsonDict.Get("data", new Dictionary<string, object>()));
@@ -646,7 +646,7 @@ namespace IXBERO.Cloud {
             if (jsonValue is Dictionary<string, object>) {
                 var jsonDict = (Dictionary<string, object>)jsonValue;
 
-                var gameName = jsonDict.GetString("gameName");
+                var gameName = jsonDict.GetString("gameName", null);
                 // A missing "gameData" becomes an empty dictionary. The explicit cast throws if
                 // the field holds a non-object value.
                 var gameData = (IDictionary<string, object>)jsonDict.Get("gameData", new Dictionary<string, object>());

@@ -24,7 +24,7 @@ namespace IXBERO.Scheduling
 		public static Timing Instance;
 
 		private long BaseTime {
-			get => _state.GetLong (BaseTimeKey);
+			get => _state.GetLong (BaseTimeKey, 0L);
 			set => _state[BaseTimeKey] = value;
 		}
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using IXBERO.Analytics.Tracking;
-using IXBERO.Logging;
 
 namespace LanvoRix.Tracking
 {

@@ -36,5 +36,24 @@ namespace QUAMEZA.ExtensionMethods
             }
             child.transform.localPosition = position;
         }
+
+        // Keeps the object (Self) or its whole hierarchy from the root (Root) across scene loads.
+        public static void DontDestroyObjectOnLoad(this MonoBehaviour behaviour, CIGEnums.DontDestroyObjectOnLoadMode mode)
+        {
+            GameObject target = (mode == CIGEnums.DontDestroyObjectOnLoadMode.Root) ? behaviour.transform.root.gameObject : behaviour.gameObject;
+            Object.DontDestroyOnLoad(target);
+        }
+
+        // Puts the items in a random order (Fisher-Yates).
+        public static void Shuffle<T>(this System.Collections.Generic.IList<T> list)
+        {
+            for (int i = list.Count - 1; i > 0; i--)
+            {
+                int j = Random.Range(0, i + 1);
+                T item = list[i];
+                list[i] = list[j];
+                list[j] = item;
+            }
+        }
     }
 }

@@ -1,0 +1,9 @@
+namespace CIGEnums
+{
+    public enum BonusFieldContent
+    {
+        Empty,
+        DeltaWithNextLevel,
+        Boost
+    }
+}

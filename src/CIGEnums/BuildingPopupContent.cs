@@ -1,0 +1,10 @@
+namespace CIGEnums
+{
+    public enum BuildingPopupContent
+    {
+        Info,
+        Preview,
+        Upgrade,
+        Activate
+    }
+}

@@ -1,0 +1,8 @@
+namespace CIGEnums
+{
+    public enum GridTileIconType
+    {
+        Level,
+        UpgradeArrow
+    }
+}

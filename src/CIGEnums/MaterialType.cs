@@ -1,0 +1,9 @@
+namespace CIGEnums
+{
+    public enum MaterialType
+    {
+        SecondaryPanel,
+        SecondaryPanelDisabled,
+        UITransparent
+    }
+}

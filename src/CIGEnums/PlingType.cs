@@ -1,0 +1,9 @@
+namespace CIGEnums
+{
+    public enum PlingType
+    {
+        Cash,
+        Gold,
+        Xp
+    }
+}

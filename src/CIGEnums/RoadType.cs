@@ -1,0 +1,10 @@
+namespace CIGEnums
+{
+    public enum RoadType
+    {
+        None,
+        Road,
+        Walkway,
+        River
+    }
+}

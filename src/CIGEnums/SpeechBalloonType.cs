@@ -1,0 +1,13 @@
+namespace CIGEnums
+{
+    public enum SpeechBalloonType
+    {
+        Advisor,
+        Cash,
+        Community,
+        Residential,
+        Unemployed,
+        Upgrade,
+        XP
+    }
+}

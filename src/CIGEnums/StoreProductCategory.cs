@@ -1,0 +1,10 @@
+namespace CIGEnums
+{
+    public enum StoreProductCategory
+    {
+        Shop,
+        ShopSale,
+        Cranes,
+        StarterDeal
+    }
+}

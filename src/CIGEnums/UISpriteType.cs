@@ -1,0 +1,11 @@
+namespace CIGEnums
+{
+    public enum UISpriteType
+    {
+        GameIcon,
+        FiveStarIcon,
+        HappinessIcon,
+        CitizensIcon,
+        JobsIcon
+    }
+}

@@ -1,0 +1,10 @@
+public enum IAPStorePurchaseFailedError
+{
+    StoreLoadingError,
+    PurchasingUnavailable,
+    ExistingPurchasePending,
+    ProductUnavailable,
+    SignatureInvalid,
+    UserCancelled,
+    PaymentDeclined
+}

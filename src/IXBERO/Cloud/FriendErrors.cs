@@ -1,0 +1,9 @@
+namespace IXBERO.Cloud
+{
+    public enum FriendErrors
+    {
+        NoInternet,
+        LostRefreshToken,
+        GeneralError
+    }
+}

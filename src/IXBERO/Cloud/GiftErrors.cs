@@ -1,0 +1,12 @@
+namespace IXBERO.Cloud
+{
+    public enum GiftErrors
+    {
+        ConcurrencyError,
+        GeneralError,
+        NoInternet,
+        PlayernamesNotLoggedIn,
+        MaxReached,
+        AlreadyClaimed
+    }
+}

@@ -1,0 +1,8 @@
+namespace IXBERO.Cloud
+{
+    public enum LeaderboardErrors
+    {
+        NoInternet,
+        GeneralError
+    }
+}

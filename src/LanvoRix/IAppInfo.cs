@@ -1,0 +1,13 @@
+namespace LanvoRix
+{
+    public interface IAppInfo
+    {
+        int GetApplicationBuildNumber();
+
+        string GetApplicationId();
+
+        string GetApplicationUrlScheme();
+
+        string GetApplicationVersion();
+    }
+}

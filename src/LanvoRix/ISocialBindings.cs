@@ -1,0 +1,7 @@
+namespace LanvoRix
+{
+    public interface ISocialBindings
+    {
+        void SomethingCompletelyDifferent(string code);
+    }
+}
