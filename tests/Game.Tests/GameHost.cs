@@ -23,9 +23,11 @@ namespace Game.Tests
         public readonly string DataDir;
         public readonly StringWriter Output = new StringWriter();
         public PlayerSession Session { get; private set; }
+        private readonly Action _beforeStart;
 
-        public GameHost()
+        public GameHost(Action beforeStart = null)
         {
+            _beforeStart = beforeStart;
             DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Start();
@@ -36,6 +38,7 @@ namespace Game.Tests
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
             ResetStatics();
+            if (_beforeStart != null) _beforeStart();
             Session = new PlayerSession(Output);
             Session.Start();
         }

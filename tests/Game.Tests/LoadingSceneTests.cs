@@ -29,7 +29,7 @@ namespace Game.Tests
                 Storage.SaveAll();
                 game.Restart();
 
-                Assert.Contains("text LoadingScreen/FriendCode: Your friend code K7Q2", game.Show());
+                Assert.Contains("text LoadingScreen/FriendCode: Your friend code: K7Q2", game.Show());
             }
         }
 
@@ -114,12 +114,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FirstRunAndLoadingScreenViewGoThroughTheTrackers()
+        public void FirstRunSendsNothingAndTheLoadingScreenViewReachesGoogleAnalytics()
         {
-            List<IGameEvent> tracked = new List<IGameEvent>();
-            using (GameHost game = new GameHost())
+            List<string> sent = new List<string>();
+            using (ConsoleCapture console = new ConsoleCapture())
+            using (GameHost game = new GameHost(() => RecordingBindings.Install(sent)))
             {
-                Assert.Contains(Trackers.Instance.GetType().GetField("_trackers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Trackers.Instance) as List<ITracker>, t => t is GoogleAnalytics);
+                Assert.Equal(new[] { "GoogleAnalyticsSendView Loadingscreen" }, sent.FindAll(c => c.StartsWith("GoogleAnalytics")));
+                Assert.DoesNotContain("[Adjust]", console.Text);
             }
         }
 
