@@ -1,5 +1,3 @@
-using CIG;
-using IXBERO.Scheduling;
 using UnityEngine;
 
 namespace Scenes
@@ -13,10 +11,18 @@ namespace Scenes
 
         public static void Build()
         {
-            GameObject managers = new GameObject("Managers");
-            managers.AddComponent<Timing>();
-            managers.AddComponent<Scheduler>();
-            managers.AddComponent<CIGGameServiceLocatorRegisterer>();
+            GameSceneContext context = new GameSceneContext();
+            context.Managers = new GameObject("Managers");
+            context.World = new GameObject("World");
+            context.Canvas = new GameObject("Canvas", typeof(RectTransform));
+            context.Canvas.AddComponent<Canvas>();
+            GameObject machine = new GameObject("StateMachine");
+            context.Machine = machine.AddComponent<FiniteStateMachine>();
+
+            ManagersBuilder.Build(context);
+            IslandBuilder.Build(context);
+            HudBuilder.Build(context);
+            PopupBuilder.Build(context);
         }
     }
 }

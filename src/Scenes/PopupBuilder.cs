@@ -1,0 +1,9 @@
+namespace Scenes
+{
+    public static class PopupBuilder
+    {
+        public static void Build(GameSceneContext context)
+        {
+        }
+    }
+}
