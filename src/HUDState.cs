@@ -18,13 +18,6 @@ public class HUDState : State
     private const int VideoRewardNode = 2;
     private const int VideoRewardGold = 50;
 
-    [SerializeField]
-    private string _facebookUrl = "https://facebook.game.example/";
-    [SerializeField]
-    private string _gameFacebookUrl = "https://facebook.game.example/citybuilder";
-    [SerializeField]
-    private string _telegramUrl = "https://telegram.game.example/citybuilder";
-
     /// <summary>
     /// How long an ad effect runs after its video has been watched.
     /// </summary>
@@ -48,6 +41,12 @@ public class HUDState : State
         {
             StarterDealsManager.Instance.StarterDealsAvailableChangedEvent += OnStarterDealsAvailableChanged;
         }
+        if (SingletonMonobehaviour<CIGIslandsManager>.IsAvailable)
+        {
+            CIGIslandsManager islandsManager = SingletonMonobehaviour<CIGIslandsManager>.Instance;
+            islandsManager.IslandChangedEvent += OnIslandChanged;
+            OnIslandChanged(islandsManager.CurrentIsland, islandsManager.VisitingIslandLoaded);
+        }
 
         InvokeRepeating("UpdateHUD", 1f, 1f);
     }
@@ -65,6 +64,10 @@ public class HUDState : State
         if (StarterDealsManager.IsAvailable)
         {
             StarterDealsManager.Instance.StarterDealsAvailableChangedEvent -= OnStarterDealsAvailableChanged;
+        }
+        if (SingletonMonobehaviour<CIGIslandsManager>.IsAvailable)
+        {
+            SingletonMonobehaviour<CIGIslandsManager>.Instance.IslandChangedEvent -= OnIslandChanged;
         }
     }
 
@@ -169,19 +172,25 @@ public class HUDState : State
         SingletonMonobehaviour<WorldMapController>.Instance.ToggleWorldMap(SingletonMonobehaviour<CIGIslandsManager>.Instance.CurrentIsland, true);
     }
 
+    /// <summary>
+    /// The studio's Facebook page, as on the loading screen.
+    /// </summary>
     public void OpenFacebook()
     {
-        Application.OpenURL(_facebookUrl);
+        Application.OpenURL(CIGGameConstants.SSFacebookUrl);
     }
 
+    /// <summary>
+    /// The Facebook page of the studio's city building games.
+    /// </summary>
     public void OpenGameFacebook()
     {
-        Application.OpenURL(_gameFacebookUrl);
+        Application.OpenURL(CIGGameConstants.FacebookUrl);
     }
 
     public void OpenTelegram()
     {
-        Application.OpenURL(_telegramUrl);
+        Application.OpenURL(CIGGameConstants.TelegramUrl);
     }
 
     #endregion
@@ -426,6 +435,19 @@ public class HUDState : State
             HudView.SetStarterDealsEndDateTime(DateTime.UtcNow.AddSeconds(StarterDealsManager.Instance.TimeRemainingSeconds));
         }
         HudView.SetStarterDealsTimer(available);
+    }
+
+    /// <summary>
+    /// The drop chest button follows the drop chest of the player's own island that is loaded.
+    /// </summary>
+    private void OnIslandChanged(Island island, bool visiting)
+    {
+        CIGDropChestManager dropChestManager = null;
+        if (!visiting && CityIsland.Current != null)
+        {
+            dropChestManager = CityIsland.Current.GetComponentInChildren<CIGDropChestManager>(true);
+        }
+        HudView.UpdateDropChestButton(dropChestManager);
     }
 
     private void OnDailyQuestsUpdated()

@@ -628,6 +628,7 @@ private void closeDeals()
 
     public void UpdateDropChestButton(CIGDropChestManager manager)
     {
+        _dropChestButton.Init(manager);
     }
 
     /// <summary>

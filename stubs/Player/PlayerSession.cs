@@ -120,7 +120,17 @@ namespace Player
 
         private void IslandCommand(string[] words)
         {
-            _out.WriteLine("no island here");
+            int u, v;
+            if (words.Length != 3 || !int.TryParse(words[1], out u) || !int.TryParse(words[2], out v))
+            {
+                _out.WriteLine("usage: " + words[0] + " U V");
+                return;
+            }
+            string error = words[0] == "tap" ? IslandCommands.Tap(u, v) : IslandCommands.Drag(u, v);
+            if (error != null)
+            {
+                _out.WriteLine(error);
+            }
         }
     }
 }

@@ -24,6 +24,11 @@ namespace Player
             {
                 PrintTree(root.transform);
             }
+            PopupPrinter.Print(_out);
+            if (SceneManager.GetActiveScene().name == Scenes.GameScene.Name)
+            {
+                IslandCommands.Print(_out);
+            }
         }
 
         private void PrintTree(Transform t)
