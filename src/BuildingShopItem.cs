@@ -29,6 +29,7 @@ public class BuildingShopItem : MonoBehaviour
         _building = building;
         _locked = locked;
         _onClick = onClick;
+        name = string.Format("{0}:{1}", GetType().Name, building.name);
 
         _nameLabel.LocalizedString = building.LocalName;
         _priceLabel.LocalizedString = CIGUtilities.LocalizedString(building.PurchasePrice);

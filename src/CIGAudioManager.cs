@@ -24,6 +24,12 @@ public sealed class CIGAudioManager : LanvoRix.AudioManager<CIGAudioManager>
 
 	#endregion Serialized Variables
 
+	void Start()
+	{
+		EnableMusic(CIGSettings.Instance.MusicEnabled);
+		EnableSFX(CIGSettings.Instance.SoundEffectsEnabled);
+	}
+
 	public AudioClip PlayClip(CIGEnums.Clip clip)
 	{
 		return PlayClip(clip, 1f);

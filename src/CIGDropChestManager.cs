@@ -112,7 +112,7 @@ public class CIGDropChestManager : MonoBehaviour
         FireStateChangedEvent();
     }
 
-    void StartChestDrop()
+    public void StartChestDrop()
     {
         ClearInvokes();
         // With the default 24 hours, the drop time is 86400 seconds from now.

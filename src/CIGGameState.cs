@@ -156,6 +156,7 @@ public class CIGGameState : GameState
             {
                 SingletonMonobehaviour<GameStats>.InstanceAs<CIGGameStats>().AddCurrenciesSpent(cost);
             }
+            FlagInterestingEvent(CIGInterestingRatingTriggerEventType.SpendCurrencies);
             if (callback != null)
             {
                 callback(true, cost);
@@ -194,7 +195,11 @@ public class CIGGameState : GameState
 
     public void SetIslandUnlocked(Island island)
     {
-        AddToList(UnlockedIslandsKey, island.ToString());
+        if (!IsIslandUnlocked(island))
+        {
+            AddToList(UnlockedIslandsKey, island.ToString());
+            FlagInterestingEvent(CIGInterestingRatingTriggerEventType.OpenNewIsland);
+        }
     }
 
     public void SetConnectionUnlocked(Island from, Island to)
@@ -239,6 +244,18 @@ public class CIGGameState : GameState
             level++;
             SetValue(LevelKey, level);
             RequestLevelUpPopup(level);
+            FlagInterestingEvent(CIGInterestingRatingTriggerEventType.LevelUp);
+        }
+    }
+
+    /// <summary>
+    /// Tells the rating prompt's flagging (CIGInterestingEventFlagging) about a moment worth noting.
+    /// </summary>
+    private static void FlagInterestingEvent(CIGInterestingRatingTriggerEventType eventType)
+    {
+        if (ServiceLocator.WasRegistered<Messenger>())
+        {
+            ServiceLocator.Find<Messenger>().Invoke(new InterestingRatingTriggerEvent<CIGInterestingRatingTriggerEventType>(eventType));
         }
     }
 

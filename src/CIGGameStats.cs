@@ -21,6 +21,33 @@ public class CIGGameStats : GameStats
     public const string CurrenciesEarnedKey = "CurrenciesEarned";
     public const string CurrenciesSpentKey = "CurrenciesSpent";
 
+    /// <summary>
+    /// A new game starts every counter at zero, so the goals reading them (and their titles) have
+    /// a value from the start.
+    /// </summary>
+    protected override void InitializeValues()
+    {
+        base.InitializeValues();
+
+        string[] counters = { DaysPlayedStreakKey, SpeedupsExecutedKey, CashSpentBulldozerQueueKey, GoldSpentCraneQueueKey,
+            GoldSpentImmediateBuildKey, VideosWatchedKey, NumberOfExpansionsPurchasedKey, BuildingsDemolishedKey };
+        foreach (string key in counters)
+        {
+            if (GetValue(key, null) == null)
+            {
+                SetValue(key, 0);
+            }
+        }
+        if (GetValue(CurrenciesEarnedKey, null) == null)
+        {
+            SetValue(CurrenciesEarnedKey, Currencies.Zero);
+        }
+        if (GetValue(CurrenciesSpentKey, null) == null)
+        {
+            SetValue(CurrenciesSpentKey, Currencies.Zero);
+        }
+    }
+
     public int NumberOfExpansionsPurchased
     {
         get { return GetValue<int>(NumberOfExpansionsPurchasedKey, 0); }

@@ -61,6 +61,11 @@ public sealed class CIGQuanoTroServices : IXBERO.Core.SingletonMonobehaviour<CIG
 																	   quanoTroGameId, 15019);
 	}
 
+	private void Start()
+	{
+		StartLeaderboards();
+	}
+
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();

@@ -27,6 +27,7 @@ public class DropChest : Chest
     protected override void AnimationEnd()
     {
         IsometricIsland.GetParent(this).destroyer.DestroyTile(_tile);
+        IsometricIsland.GetParent(this).GetComponent<CIGDropChestManager>().StartChestDrop();
     }
 
     private bool CanCollect()

@@ -72,6 +72,8 @@ public class DropChestHUDButton : MonoBehaviour
             // The earlier repeat is cancelled first so that repeated clicks never stack a second
             // one-second repeat.
             this.InvokeRepeating (ShowOrUpdateTimerPopup, 1f, 1f, true);
+        } else if (_manager.State == CIGDropChestManager.ChestState.Ready) {
+            _manager.DropChest();
         }
     }
 

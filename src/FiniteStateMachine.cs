@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Holds the states found on its GameObject and children (the HUD and every popup). Start calls
 /// Init on each state and enters the initial state; SwitchState leaves the current state, enters
-/// the new one and raises StateSwitchedEvent.
+/// the new one and raises StateSwitchedEvent. CoverState and UncoverState put a state on top of
+/// the current one and take it off again without leaving the one below.
 /// </summary>
 public class FiniteStateMachine : MonoBehaviour
 {
@@ -88,6 +89,38 @@ public class FiniteStateMachine : MonoBehaviour
         if (StateSwitchedEvent != null)
         {
             StateSwitchedEvent(oldState, newState);
+        }
+    }
+
+    /// <summary>
+    /// Enters newState on top of the current state without leaving it, as a popup opened over
+    /// another: the state below stays entered until it closes itself.
+    /// </summary>
+    public void CoverState(State newState)
+    {
+        State oldState = CurrentState;
+        CurrentState = newState;
+        newState.EnterFromMachine(oldState, true);
+
+        if (StateSwitchedEvent != null)
+        {
+            StateSwitchedEvent(oldState, newState);
+        }
+    }
+
+    /// <summary>
+    /// Leaves the current state and returns to the state it covered, which was never left and so
+    /// is not entered again.
+    /// </summary>
+    public void UncoverState(State coveredState)
+    {
+        State oldState = CurrentState;
+        oldState.Leave(coveredState);
+        CurrentState = coveredState;
+
+        if (StateSwitchedEvent != null)
+        {
+            StateSwitchedEvent(oldState, coveredState);
         }
     }
 }

@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// One language of the language popup: its flag and native name. A click selects it.
+/// One language of the language popup: its flag and native name, named after its culture
+/// ("LanguageItem(en)"). A click selects it.
 /// </summary>
 public class LanguageItem : MonoBehaviour
 {
@@ -19,6 +20,7 @@ public class LanguageItem : MonoBehaviour
     {
         _state = state;
         _culture = culture;
+        name = string.Format("LanguageItem({0})", culture.Identifier);
         _flagImage.sprite = FlagSpriteAssetCollection.Instance.GetAsset(culture.Identifier);
         _nameLabel.LocalizedString = Localization.Literal(culture.NativeName);
     }

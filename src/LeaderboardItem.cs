@@ -25,7 +25,8 @@ public class LeaderboardItem : MonoBehaviour
     {
         _entry = entry;
         _onVisit = onVisit;
-        _rankLabel.LocalizedString = Localization.Integer(entry.Rank);
+        // Ranks count from 0; the board shows places from 1.
+        _rankLabel.LocalizedString = Localization.Integer(entry.Rank + 1);
         _nameLabel.LocalizedString = Localization.Literal(entry.Username);
         _scoreLabel.LocalizedString = Localization.Integer(entry.PrimaryScore);
         _visitButton.SetActive(entry.IslandReady);

@@ -13,10 +13,24 @@ public class LeaderboardsPopupState : PopupBaseState
         get { return (LeaderboardsPopupView)View; }
     }
 
+    private static int Level
+    {
+        get { return SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().Level; }
+    }
+
+    /// <summary>
+    /// The player's current scores go to the server (when logged in), so that the next refresh of
+    /// the boards ranks them.
+    /// </summary>
     public override void OpenPopup(PopupRequest request)
     {
         base.OpenPopup(request);
 
+        CIGQuanoTroServices services = SingletonMonobehaviour<CIGQuanoTroServices>.InstanceIfAvailable;
+        if (services != null)
+        {
+            services.PostNewHighScores(Level, 0, 0, 0);
+        }
         ShowGlobal();
     }
 
@@ -44,8 +58,7 @@ public class LeaderboardsPopupState : PopupBaseState
         Leaderboard board = null;
         if (services != null)
         {
-            int level = SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().Level;
-            board = country ? services.GetCountryLeaderboard(level, 0, 0, 0) : services.GetGlobalLeaderboard(level, 0, 0, 0);
+            board = country ? services.GetCountryLeaderboard(Level, 0, 0, 0) : services.GetGlobalLeaderboard(Level, 0, 0, 0);
         }
 
         LeaderboardsView.ShowLeaderboard(board != null ? board.Records : null, country);

@@ -7,9 +7,9 @@ using UnityEngine;
 /// <summary>
 /// Shows popups by switching the FiniteStateMachine to the PopupBaseState that a request names.
 /// A request with Enqueue waits in a queue while any popup shows; one without Enqueue opens at
-/// once on top of the shown popup. Closing the top popup returns the machine to the popup below,
-/// or to the state that was current before the first popup, and then the next valid queued
-/// request is shown.
+/// once on top of the shown popup, which stays in its state (it is left only when it closes).
+/// Closing the top popup returns the machine to the popup below, or to the state that was current
+/// before the first popup, and then the next valid queued request is shown.
 /// </summary>
 public class PopupManager : SingletonMonobehaviour<PopupManager>
 {
@@ -193,14 +193,22 @@ public class PopupManager : SingletonMonobehaviour<PopupManager>
             return;
         }
 
-        if (_shown.Count == 0)
+        bool covering = _shown.Count > 0;
+        if (!covering)
         {
             _baseState = _fsm.CurrentState;
         }
 
         _shown.Add(new ShownPopup { Request = request, State = state });
         state.PrepareOpen(request);
-        _fsm.SwitchState(state, true);
+        if (covering)
+        {
+            _fsm.CoverState(state);
+        }
+        else
+        {
+            _fsm.SwitchState(state, true);
+        }
         state.OpenPopup(request);
     }
 
@@ -235,13 +243,22 @@ public class PopupManager : SingletonMonobehaviour<PopupManager>
             shown.State.View.Close(below);
             if (below != null && _fsm.CurrentState == shown.State)
             {
-                // The state below is still showing its view, so it is entered without opening it.
-                _fsm.SwitchState(below, false);
+                if (index > 0)
+                {
+                    // The popup below was never left.
+                    _fsm.UncoverState(below);
+                }
+                else
+                {
+                    // The state below is still showing its view, so it is entered without opening it.
+                    _fsm.SwitchState(below, false);
+                }
             }
         }
         else
         {
-            // Popups opened above this one stay; only this view goes.
+            // Popups opened above this one stay; only this one is left and its view goes.
+            shown.State.Leave(_fsm.CurrentState);
             shown.State.View.Close(_fsm.CurrentState);
         }
 

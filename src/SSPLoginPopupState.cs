@@ -1,13 +1,19 @@
+using IXBERO.Cloud;
 using IXBERO.Core;
 
 /// <summary>
-/// The QuanoTro account popup for a player who is not logged in. The UI has no text entry, so it
-/// offers no login form; its button leads to the account creation popup.
+/// The QuanoTro account popup for a player who is not logged in: a login with an existing player
+/// name, which links the install to it, or the way to the account creation popup.
 /// </summary>
-public class SSPLoginPopupState : PopupBaseState
+public class SSPLoginPopupState : SSPAccountPopupState
 {
     public void OpenCreateAccount()
     {
         SingletonMonobehaviour<PopupManager>.Instance.RequestPopup(new SSPCreatePopupRequest());
+    }
+
+    protected override CloudRequest<PlayernameErrors?> Send(CIGQuanoTroServices services, string username, string password)
+    {
+        return services.LoginQuanoTroPlayer(username, password);
     }
 }

@@ -1,8 +1,13 @@
 /// <summary>
 /// View of SSPLoginPopupState.
 /// </summary>
-public class SSPLoginPopupView : PopupBaseView
+public class SSPLoginPopupView : SSPAccountPopupView
 {
+    public void OnLoginClicked()
+    {
+        Submit();
+    }
+
     public void OnCreateAccountClicked()
     {
         ((SSPLoginPopupState)State).OpenCreateAccount();

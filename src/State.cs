@@ -47,7 +47,7 @@ public class State : MonoBehaviour
 
     /// <summary>
     /// openView is false when the machine returns to a state whose view is still open, such as the
-    /// popup under a closed sub-popup.
+    /// HUD under the last closed popup.
     /// </summary>
     public virtual void Enter(State oldState, bool openView)
     {

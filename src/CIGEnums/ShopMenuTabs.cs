@@ -11,6 +11,7 @@ namespace CIGEnums
         Cranes = 2,
         Residential = 3,
         Commercial = 4,
-        Community = 5
+        Community = 5,
+        Decoration = 6
     }
 }

@@ -38,11 +38,12 @@ namespace LanvoRix
 
         /// <summary>
         /// True while the tile being placed stands on free, unlocked cells of its surface type and,
-        /// for a new building that takes time to build, a crane is free.
+        /// for a new building that takes time to build, a crane is free (looked at anew on every
+        /// read, so a placement waiting for a crane may finish once one is free).
         /// </summary>
         public bool CanBuild
         {
-            get { return IsBuilding && _canBuild; }
+            get { return IsBuilding && _canBuild && HasFreeCrane(); }
         }
 
         private IsometricIsland Island
@@ -174,7 +175,19 @@ namespace LanvoRix
             if (_isMoving)
             {
                 _isMoving = false;
-                Grid.MoveTileFrom(tile, _originalIndex, true);
+                if (tile.mirrored == _originalMirrored)
+                {
+                    Grid.MoveTileFrom(tile, _originalIndex, true);
+                }
+                else
+                {
+                    // The grid frees the cells of the shape the tile has now, so a tile flipped
+                    // while moving leaves in its old shape and comes back, saved anew, in the new.
+                    GridSize oldSize = new GridSize(tile.currentSize.v, tile.currentSize.u);
+                    Grid.RemoveAtIndex(_originalIndex, oldSize, true);
+                    Grid.AddTileAt(tile, tile.index, true);
+                    tile.GetComponent<Serializing>().Serialize();
+                }
                 tile.status = GridTile.Status.Created;
                 return;
             }
@@ -320,13 +333,17 @@ namespace LanvoRix
                     _canBuild &= allowed;
                 }
             }
+        }
 
-            Building building = tile.GetComponent<Building>();
-            if (!_isMoving && building != null && building.constructionTime > 0)
+        private bool HasFreeCrane()
+        {
+            Building building = _currentTile.GetComponent<Building>();
+            if (_isMoving || building == null || building.constructionTime <= 0)
             {
-                CIGBuilderManager builderManager = SingletonMonobehaviour<CIGBuilderManager>.Instance;
-                _canBuild &= builderManager.CurrentBuildCount < builderManager.MaxBuildCount;
+                return true;
             }
+            CIGBuilderManager builderManager = SingletonMonobehaviour<CIGBuilderManager>.Instance;
+            return builderManager.CurrentBuildCount < builderManager.MaxBuildCount;
         }
 
         private void ClearTint()

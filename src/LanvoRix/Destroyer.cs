@@ -142,7 +142,7 @@ namespace LanvoRix
 
         public void FinishAll()
         {
-            if (IsDestroying)
+            while (IsDestroying)
             {
                 _currentlyDestroying.FinishDemolishing();
             }

@@ -17,6 +17,16 @@ namespace LanvoRix
             get { return GetValue<long>(TotalMinutesPlayedKey, 0L); }
         }
 
+        protected override void InitializeValues()
+        {
+            base.InitializeValues();
+
+            if (GetValue(TotalMinutesPlayedKey, null) == null)
+            {
+                SetValue(TotalMinutesPlayedKey, 0L);
+            }
+        }
+
         protected virtual void Update()
         {
             _secondsSinceLastMinute += Time.unscaledDeltaTime;

@@ -541,10 +541,9 @@ namespace LanvoRix
 
             if (tiles.ContainsKey(oldIndex)) {
 
-                // Clears the old footprint using tile.size, not currentSize, so a mirrored
-                // non-square tile clears a different shape than AddTileAt filled.
-                for (int v = oldIndex.v; v > oldIndex.v - tile.size.v; v--) {
-                    for (int u = oldIndex.u; u > oldIndex.u - tile.size.u; u--) {
+                // Clears the old footprint with currentSize, the shape AddTileAt filled.
+                for (int v = oldIndex.v; v > oldIndex.v - tile.currentSize.v; v--) {
+                    for (int u = oldIndex.u; u > oldIndex.u - tile.currentSize.u; u--) {
                         GridElement element = this.elements[u, v];
 
                         // Counts cells that no longer point to this tile, which would mean another
@@ -570,8 +569,8 @@ namespace LanvoRix
 
             // By the time this runs, tile.index must already hold the new anchor; oldIndex is only
             // where it came from.
-            max_v = tile.index.v - tile.size.v;
-            max_u = tile.index.u - tile.size.u;
+            max_v = tile.index.v - tile.currentSize.v;
+            max_u = tile.index.u - tile.currentSize.u;
             for (int v = tile.index.v; v > max_v; v--) {
                 for (int u = tile.index.u; u > max_u; u--) {
                     // An out-of-bounds cell is only logged; the array access below still throws.

@@ -319,6 +319,7 @@ namespace LanvoRix
 		
 		public void OpenAppInStore(string appId, string appUrl, string referrer)
 		{
+			Application.OpenURL(appUrl);
 		}
 		
 		public void GoogleAnalyticsInitialize(string trackingId)

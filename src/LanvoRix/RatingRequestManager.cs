@@ -139,8 +139,17 @@ namespace LanvoRix
 			EdwinServerEventHandler.RecievedNewNonRegisteredEventToken += HandleRecievedNewEventToken;
 		}
 
+		/// <summary>
+		/// Starts one attempt to show the popup, unless one is already waiting or the player may not
+		/// be asked now.
+		/// </summary>
 		public void NotifyInterestingEvent()
 		{
+			if (_getRatedCoroutine == null && MayShowReviewPopup)
+			{
+				_getRatedCoroutine = TryGetRatedCoroutine();
+				_anyMB.StartCoroutine(_getRatedCoroutine);
+			}
 		}
 
 		private IEnumerator TryGetRatedCoroutine()
@@ -195,6 +204,8 @@ namespace LanvoRix
 
 		private void ShowRatingRequestPopupWrapper(Action<bool> answerCallback)
 		{
+			LastShown = DateTime.UtcNow;
+			ShowRatingRequestPopup(answerCallback);
 		}
 
 		private void HandleRecievedNewEventToken(string token)

@@ -26,8 +26,9 @@ namespace Scenes
             TutorialDialog dialog = BuildDialog(context.Canvas);
             TutorialMaskView mask = BuildMask(context.Canvas);
 
-            GameObject managerObject = new GameObject("TutorialManager");
-            managerObject.transform.SetParent(context.Managers.transform, false);
+            // On the managers' object, which starts before the state machine: the saved step is
+            // loaded before the HUD state first checks the quit-tutorial button.
+            GameObject managerObject = context.Managers;
             Serializing serializing = managerObject.AddComponent<Serializing>();
             serializing.StorageKey = StorageKey;
             serializing.StorageLifecycle = StorageLifecycle.Game;

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace Scenes
 {
     /// <summary>
-    /// The "Loading" scene, as the Unity scene holds it: CIGFirst first, the loading screen with its
-    /// UI, the service registerer and the game constants.
+    /// The "Loading" scene, as the Unity scene holds it: CIGFirst first (with the service registerer
+    /// as its persistent manager), the loading screen with its UI and the game constants.
     /// </summary>
     public static class LoadingScene
     {
@@ -18,7 +18,9 @@ namespace Scenes
             GameObject first = new GameObject("First");
             first.AddComponent<CIGFirst>();
             CIGPersistentManagers managers = first.AddComponent<CIGPersistentManagers>();
-            managers._persistentManagerPrefabs = new GameObject[0];
+            // The service registerer lives across scene loads: the rating manager it makes runs its
+            // prompt on it during the game.
+            managers._persistentManagerPrefabs = new GameObject[] { ServiceLocatorRegisterer() };
             SceneBuilder.SetField(managers, "_currentSceneName", Name);
 
             GameObject constants = new GameObject("GameConstants");
@@ -44,8 +46,18 @@ namespace Scenes
             SceneBuilder.Button(screenObject, "TermsLink", screen.OnTermsOfServiceClicked);
             SceneBuilder.Button(screenObject, "PrivacyLink", screen.OnPrivacyPolicyClicked);
             SceneBuilder.Button(screenObject, "TwitterButton", screen.OnTwitterClick);
+        }
 
-            new GameObject("ServiceLocatorRegisterer").AddComponent<CIGLoadingScreenServiceLocatorRegisterer>();
+        private static GameObject ServiceLocatorRegisterer()
+        {
+            return EngineLoop.BuildPrefab(() =>
+            {
+                GameObject go = new GameObject("ServiceLocatorRegisterer");
+                go.AddComponent<CIGLoadingScreenServiceLocatorRegisterer>();
+                DontDestroyOnLoadScript keeper = go.AddComponent<DontDestroyOnLoadScript>();
+                SceneBuilder.SetField(keeper, "_mode", CIGEnums.DontDestroyObjectOnLoadMode.Self);
+                return go;
+            });
         }
     }
 }

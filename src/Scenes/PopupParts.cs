@@ -142,18 +142,5 @@ namespace Scenes
             button.onClick.AddPersistentListener(onClick);
             return button;
         }
-
-        /// <summary>
-        /// A view that only shows a title and a text and closes (the social menu's sub-popups).
-        /// </summary>
-        public static PopupBaseView TextPopup(GameSceneContext context, string name, string titleKey, string bodyKey)
-        {
-            PopupBaseView view = View<PopupBaseView>(context, name);
-            GameObject window = Window(view);
-            Label(window, "Title", titleKey);
-            Label(window, "Body", bodyKey);
-            CloseButton(window, view);
-            return view;
-        }
     }
 }

@@ -11,7 +11,7 @@ namespace Scenes
         /// <summary>
         /// The tab buttons in the order of CIGEnums.ShopMenuTabs, whose values are the tab indices.
         /// </summary>
-        private static readonly string[] TabNames = { "Cash", "Gold", "Cranes", "Residential", "Commercial", "Community" };
+        private static readonly string[] TabNames = { "Cash", "Gold", "Cranes", "Residential", "Commercial", "Community", "Decoration" };
 
         public static void Build(GameSceneContext context)
         {

@@ -18,10 +18,10 @@ namespace Scenes
             QuanoTroGames games = gamesObject.AddComponent<QuanoTroGames>();
 
             // The sub-popups open on top of the menu, the account creation on top of the login.
-            PopupParts.State<SSPCreatePopupState>(context, PopupParts.TextPopup(context, "SSPCreatePopup", "SSP_MENU_YOU", "quanotro.coming"));
+            BuildSSPCreate(context);
             BuildSSPLogin(context);
-            PopupParts.State<SSPNewsletterPopupState>(context, PopupParts.TextPopup(context, "SSPNewsletterPopup", "newsletter", "quanotro.coming"));
-            PopupParts.State<GiftsPopupState>(context, PopupParts.TextPopup(context, "GiftsPopup", "gifts", "quanotro.coming"));
+            BuildNewsletter(context);
+            BuildGifts(context);
             BuildOtherGames(context, games);
             BuildQuanoTroMenu(context);
             BuildPromo(context, games);
@@ -51,8 +51,119 @@ namespace Scenes
             GameObject window = PopupParts.Window(view);
 
             PopupParts.Label(window, "Title", "SSP_MENU_YOU");
+            AccountForm(window, view, PopupParts.Button(window, "LoginButton", view.OnLoginClicked, "login"));
             PopupParts.Button(window, "CreateAccountButton", view.OnCreateAccountClicked, "create_account");
             PopupParts.CloseButton(window, view);
+        }
+
+        private static void BuildSSPCreate(GameSceneContext context)
+        {
+            SSPCreatePopupView view = PopupParts.View<SSPCreatePopupView>(context, "SSPCreatePopup");
+            PopupParts.State<SSPCreatePopupState>(context, view);
+            GameObject window = PopupParts.Window(view);
+
+            PopupParts.Label(window, "Title", "create_account");
+            AccountForm(window, view, PopupParts.Button(window, "CreateButton", view.OnCreateClicked, "create_account"));
+            PopupParts.CloseButton(window, view);
+        }
+
+        /// <summary>
+        /// The name and password fields and the message of an account popup.
+        /// </summary>
+        private static void AccountForm(GameObject window, SSPAccountPopupView view, Button submit)
+        {
+            SceneBuilder.SetField(view, "_usernameField", Field(window, "UsernameField", InputField.ContentType.Name));
+            SceneBuilder.SetField(view, "_passwordField", Field(window, "PasswordField", InputField.ContentType.Password));
+            SceneBuilder.SetField(view, "_submitButton", submit);
+            SceneBuilder.SetField(view, "_messageLabel", PopupParts.Label(window, "Message"));
+        }
+
+        private static void BuildNewsletter(GameSceneContext context)
+        {
+            SSPNewsletterPopupView view = PopupParts.View<SSPNewsletterPopupView>(context, "SSPNewsletterPopup");
+            PopupParts.State<SSPNewsletterPopupState>(context, view);
+            GameObject window = PopupParts.Window(view);
+
+            PopupParts.Label(window, "Title", "newsletter");
+            PopupParts.Label(window, "Body", "newsletter_body");
+            SceneBuilder.SetField(view, "_emailField", Field(window, "EmailField", InputField.ContentType.EmailAddress));
+            SceneBuilder.SetField(view, "_subscribeButton", PopupParts.Button(window, "SubscribeButton", view.OnSubscribeClicked, "newsletter_subscribe"));
+            SceneBuilder.SetField(view, "_messageLabel", PopupParts.Label(window, "Message"));
+            PopupParts.CloseButton(window, view);
+        }
+
+        /// <summary>
+        /// The message, then the gifts, friends, requests and blocked players (one row prefab for
+        /// the players), the invite field and a refresh button.
+        /// </summary>
+        private static void BuildGifts(GameSceneContext context)
+        {
+            GiftsPopupView view = PopupParts.View<GiftsPopupView>(context, "GiftsPopup");
+            PopupParts.State<GiftsPopupState>(context, view);
+            GameObject window = PopupParts.Window(view);
+
+            PopupParts.Label(window, "Title", "gifts");
+            SceneBuilder.SetField(view, "_messageLabel", PopupParts.Label(window, "Message"));
+            GameObject content = PopupParts.Container(window, "Content");
+            SceneBuilder.SetField(view, "_content", content);
+            SceneBuilder.SetField(view, "_giftsContainer", List(content, "Gifts", "gifts"));
+            SceneBuilder.SetField(view, "_friendsContainer", List(content, "Friends", "friends"));
+            SceneBuilder.SetField(view, "_requestsContainer", List(content, "Requests", "friend_requests"));
+            SceneBuilder.SetField(view, "_blockedContainer", List(content, "Blocked", "friends_blocked"));
+            SceneBuilder.SetField(view, "_inviteField", Field(content, "InviteField", InputField.ContentType.Name));
+            PopupParts.Button(content, "InviteButton", view.OnInviteClicked, "friend_invite");
+            PopupParts.Button(content, "RefreshButton", view.OnRefreshClicked, "refresh");
+            SceneBuilder.SetField(view, "_giftItemPrefab", GiftItemPrefab());
+            SceneBuilder.SetField(view, "_friendItemPrefab", FriendItemPrefab());
+            PopupParts.CloseButton(window, view);
+        }
+
+        /// <summary>
+        /// A titled list whose rows go under its "Items" child.
+        /// </summary>
+        private static Transform List(GameObject parent, string name, string titleKey)
+        {
+            GameObject list = PopupParts.Container(parent, name);
+            PopupParts.Label(list, "Title", titleKey);
+            GameObject items = PopupParts.Container(list, "Items");
+            items.AddComponent<VerticalLayoutGroup>();
+            return items.transform;
+        }
+
+        private static InputField Field(GameObject parent, string name, InputField.ContentType contentType)
+        {
+            GameObject go = SceneBuilder.Child(parent, name);
+            go.AddComponent<Image>().sprite = SceneBuilder.Sprite("input_field");
+            InputField field = go.AddComponent<InputField>();
+            field.contentType = contentType;
+            return field;
+        }
+
+        private static GiftItem GiftItemPrefab()
+        {
+            GameObject prefab = EngineLoop.BuildPrefab(() =>
+            {
+                GiftItem item = PopupParts.PrefabRoot<GiftItem>("GiftItem");
+                SceneBuilder.SetField(item, "_label", PopupParts.Label(item.gameObject, "Text"));
+                PopupParts.Button(item.gameObject, "ClaimButton", item.OnClaimClicked, "gift_claim");
+                return item.gameObject;
+            });
+            return prefab.GetComponent<GiftItem>();
+        }
+
+        private static FriendItem FriendItemPrefab()
+        {
+            GameObject prefab = EngineLoop.BuildPrefab(() =>
+            {
+                FriendItem item = PopupParts.PrefabRoot<FriendItem>("FriendItem");
+                SceneBuilder.SetField(item, "_nameLabel", PopupParts.Label(item.gameObject, "Name"));
+                SceneBuilder.SetField(item, "_sendGiftButton", PopupParts.Button(item.gameObject, "SendGiftButton", item.OnSendGiftClicked, "gift_send"));
+                SceneBuilder.SetField(item, "_acceptButton", PopupParts.Button(item.gameObject, "AcceptButton", item.OnAcceptClicked, "friend_accept").gameObject);
+                SceneBuilder.SetField(item, "_blockButton", PopupParts.Button(item.gameObject, "BlockButton", item.OnBlockClicked, "friend_block").gameObject);
+                SceneBuilder.SetField(item, "_unblockButton", PopupParts.Button(item.gameObject, "UnblockButton", item.OnUnblockClicked, "friend_unblock").gameObject);
+                return item.gameObject;
+            });
+            return prefab.GetComponent<FriendItem>();
         }
 
         /// <summary>

@@ -4,8 +4,6 @@
 // Usage: dotnet run --project stubs/CloudServer [-- [port] [--config path]]; port 5080 by default.
 using System;
 using System.IO;
-using System.Net;
-using System.Text.Json.Nodes;
 
 namespace CloudServer
 {
@@ -38,56 +36,11 @@ namespace CloudServer
                 }
             }
 
-            var router = new Router(CloudConfig.Load(configPath, DateTime.UtcNow));
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            Console.WriteLine("Cloud server stand-in listening on http://127.0.0.1:" + port + "/");
-
-            // One call at a time, so the in-memory state needs no locks.
-            while (listener.IsListening)
+            using (var server = new Server(CloudConfig.Load(configPath, DateTime.UtcNow), port))
             {
-                HttpListenerContext context = listener.GetContext();
-                Serve(router, new Exchange(context));
+                server.Run();
             }
             return 0;
-        }
-
-        private static void Serve(Router router, Exchange exchange)
-        {
-            int status = 200;
-            JsonNode answer;
-            try
-            {
-                answer = router.Route(exchange);
-            }
-            catch (ApiException e)
-            {
-                status = e.Status;
-                answer = new JsonObject { ["errorCode"] = e.ErrorCode, ["error"] = e.Message };
-            }
-            catch (InvalidOperationException e)
-            {
-                // A field of the body has the wrong JSON type.
-                status = 400;
-                answer = new JsonObject { ["errorCode"] = ErrorCodes.BadRequest, ["error"] = e.Message };
-            }
-            catch (Exception e)
-            {
-                status = 500;
-                answer = new JsonObject { ["errorCode"] = 500, ["error"] = e.Message };
-                Console.Error.WriteLine(e);
-            }
-
-            Console.WriteLine(exchange.Method + " " + exchange.Path + " -> " + status);
-            try
-            {
-                exchange.Answer(status, answer);
-            }
-            catch (HttpListenerException e)
-            {
-                Console.Error.WriteLine("The answer could not be sent: " + e.Message);
-            }
         }
     }
 }

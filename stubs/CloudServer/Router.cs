@@ -13,6 +13,7 @@ namespace CloudServer
         private readonly MessageService _messages;
         private readonly GameWebService _webService;
         private readonly PromoService _promo;
+        private readonly NewsletterService _newsletter;
 
         public Router(CloudConfig config)
         {
@@ -22,6 +23,7 @@ namespace CloudServer
             _messages = new MessageService(_accounts);
             _webService = new GameWebService(config);
             _promo = new PromoService(config);
+            _newsletter = new NewsletterService();
         }
 
         public JsonNode Route(Exchange exchange)
@@ -61,6 +63,9 @@ namespace CloudServer
                     break;
                 case "webservice":
                     if (method == "POST" && n == 2 && s[1] == "pull") return _webService.Pull(exchange);
+                    break;
+                case "newsletter":
+                    if (method == "POST" && n == 1) return _newsletter.Subscribe(exchange);
                     break;
                 case "promo":
                     if (method == "GET" && n == 2) return _promo.Games(s[1]);

@@ -108,7 +108,7 @@ namespace Player
 
         /// <summary>
         /// The current island: its tiles (one line each, front cell first), its expansion blocks,
-        /// the chests, and the building being placed with the free spots around it.
+        /// the chests, the creatures, and the building being placed with the free spots around it.
         /// </summary>
         public static void Print(TextWriter output)
         {
@@ -145,6 +145,9 @@ namespace Player
 
             PrintExpansions(output, island);
             PrintChests(output, island);
+            PrintBalloons(output, island);
+            PrintDropChest(output, island);
+            PrintCreatures(output, island);
 
             if (island.Builder.IsBuilding)
             {
@@ -169,6 +172,10 @@ namespace Player
             if (tile.mirrored)
             {
                 text += " mirrored";
+            }
+            if (tile.hidden)
+            {
+                text += " hidden";
             }
 
             Building building = tile.GetComponent<Building>();
@@ -264,6 +271,24 @@ namespace Player
             }
         }
 
+        /// <summary>The speech balloons shown, each with the building it stands over (click the balloon to tap it).</summary>
+        private static void PrintBalloons(TextWriter output, IsometricIsland island)
+        {
+            foreach (BalloonView balloon in UnityEngine.Object.FindObjectsOfType<BalloonView>())
+            {
+                string over = "";
+                foreach (GridTile tile in island.grid.Tiles)
+                {
+                    if (tile != null && tile.transform.position == balloon.transform.position)
+                    {
+                        over = string.Format(" over {0} at ({1},{2})", tile.name, tile.index.u, tile.index.v);
+                        break;
+                    }
+                }
+                output.WriteLine("balloon " + balloon.name + over);
+            }
+        }
+
         /// <summary>The chests of bought blocks, with the cell whose tap reaches them.</summary>
         private static void PrintChests(TextWriter output, IsometricIsland island)
         {
@@ -277,6 +302,38 @@ namespace Player
                 Vector2 centre = collider != null ? (Vector2)collider.bounds.center : (Vector2)chest.transform.position;
                 GridIndex index = island.grid.ConvertIslandCoordinateToGridIndex(centre, true);
                 output.WriteLine(string.Format("chest of a bought block, tap ({0},{1})", index.u, index.v));
+            }
+        }
+
+        /// <summary>The drop chest's state: its timer, ready (the HUD button drops it) or dropped.</summary>
+        private static void PrintDropChest(TextWriter output, IsometricIsland island)
+        {
+            CIGDropChestManager manager = island.GetComponent<CIGDropChestManager>();
+            if (manager == null)
+            {
+                return;
+            }
+            switch (manager.State)
+            {
+                case CIGDropChestManager.ChestState.Timer:
+                    output.WriteLine("drop chest in " + Seconds(manager.RemainingTimeUntilDrop));
+                    break;
+                case CIGDropChestManager.ChestState.Ready:
+                    output.WriteLine("drop chest ready");
+                    break;
+                case CIGDropChestManager.ChestState.Dropped:
+                    output.WriteLine("drop chest dropped");
+                    break;
+            }
+        }
+
+        /// <summary>The creatures with the cell each stands on.</summary>
+        private static void PrintCreatures(TextWriter output, IsometricIsland island)
+        {
+            foreach (CIGMovingUnit creature in island.grid.GetComponentsInChildren<CIGMovingUnit>())
+            {
+                GridIndex index = new GridIndex(creature.position);
+                output.WriteLine(string.Format("creature at ({0},{1})", index.u, index.v));
             }
         }
 

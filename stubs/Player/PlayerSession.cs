@@ -45,6 +45,9 @@ namespace Player
                 case "click":
                     Click(argument);
                     break;
+                case "type":
+                    Type(argument);
+                    break;
                 case "tap":
                 case "drag":
                     IslandCommand(words);
@@ -90,12 +93,15 @@ namespace Player
             EngineLoop.Quit();
         }
 
-        /// <summary>Runs frames for a moment, then on while a scene loads or input waits, at most 15 s.</summary>
+        /// <summary>
+        /// Runs frames for a moment, then on while a scene loads, input waits or a cloud call is
+        /// under way, at most 15 s.
+        /// </summary>
         public void Settle()
         {
             float start = Time.realtimeSinceStartup;
             EngineLoop.RunFor(0.3f);
-            while ((CIG.Loader.IsLoading || Input.HasQueuedInput) && Time.realtimeSinceStartup - start < 15f)
+            while ((CIG.Loader.IsLoading || Input.HasQueuedInput || IXBERO.Cloud.CloudRequestRunner.IsBusy) && Time.realtimeSinceStartup - start < 15f)
             {
                 EngineLoop.RunFor(0.1f);
             }
@@ -116,6 +122,28 @@ namespace Player
                 return;
             }
             button.onClick.Invoke();
+        }
+
+        /// <summary>
+        /// "type NAME TEXT": puts the text into the active input field with that name or path, as
+        /// typing it would.
+        /// </summary>
+        public void Type(string argument)
+        {
+            int space = argument.IndexOf(' ');
+            string name = space < 0 ? argument : argument.Substring(0, space);
+            InputField field = ScreenPrinter.FindInputField(name);
+            if (field == null)
+            {
+                _out.WriteLine("no active input field: " + name);
+                return;
+            }
+            if (!field.interactable)
+            {
+                _out.WriteLine("not interactable: " + name);
+                return;
+            }
+            field.text = space < 0 ? string.Empty : argument.Substring(space + 1);
         }
 
         private void IslandCommand(string[] words)

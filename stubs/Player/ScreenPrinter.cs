@@ -1,5 +1,5 @@
 // The start: the Unity player's part. Prints what is on screen: the active UI's texts, buttons and
-// sliders, in the order of the scene's hierarchy.
+// sliders, and the sources playing sound, in the order of the scene's hierarchy.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -55,6 +55,16 @@ namespace Player
                 {
                     _out.WriteLine("slider " + path + ": " + slider.value + " of " + slider.maxValue);
                 }
+                InputField input = c as InputField;
+                if (input != null)
+                {
+                    _out.WriteLine("input " + path + ": " + input.shownText + (input.interactable ? "" : " (not interactable)"));
+                }
+                AudioSource audio = c as AudioSource;
+                if (audio != null && audio.isPlaying)
+                {
+                    _out.WriteLine("audio " + path + ": " + audio.clip.name + " playing, volume " + audio.volume);
+                }
             }
             foreach (Transform child in t)
             {
@@ -80,12 +90,50 @@ namespace Player
             return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
         }
 
+        /// <summary>The first active button with that name or path, in the order show lists them.</summary>
         public static Button FindButton(string name)
         {
-            foreach (Button button in Object.FindObjectsOfType<Button>())
+            foreach (GameObject root in Roots())
             {
-                string path = PathOf(button.transform);
-                if (button.gameObject.activeInHierarchy && (button.name == name || path == name || path.EndsWith("/" + name)))
+                Button button = FindButton(root.transform, name);
+                if (button != null)
+                {
+                    return button;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The first active input field with that name or path.</summary>
+        public static InputField FindInputField(string name)
+        {
+            foreach (InputField field in Object.FindObjectsOfType<InputField>())
+            {
+                string path = PathOf(field.transform);
+                if (field.gameObject.activeInHierarchy && (field.name == name || path == name || path.EndsWith("/" + name)))
+                {
+                    return field;
+                }
+            }
+            return null;
+        }
+
+        private static Button FindButton(Transform t, string name)
+        {
+            if (!t.gameObject.activeInHierarchy)
+            {
+                return null;
+            }
+            Button button = t.GetComponent<Button>();
+            string path = PathOf(t);
+            if (button != null && (t.name == name || path == name || path.EndsWith("/" + name)))
+            {
+                return button;
+            }
+            foreach (Transform child in t)
+            {
+                button = FindButton(child, name);
+                if (button != null)
                 {
                     return button;
                 }

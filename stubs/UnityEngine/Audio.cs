@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: sound clips as named placeholders of a length, and a source that
-// keeps track of what it would be playing. Nothing is heard.
+// keeps track of what it would be playing. Nothing is heard; a one-shot prints a line instead.
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
@@ -98,13 +98,19 @@ namespace UnityEngine
             _playing = false;
         }
 
-        /// <summary>Plays a clip over whatever the source plays; it does not change clip or isPlaying.</summary>
+        /// <summary>
+        /// Plays a clip over whatever the source plays; it does not change clip or isPlaying. Prints
+        /// "[Audio] OBJECT plays CLIP" in place of the sound; a disabled source plays nothing.
+        /// </summary>
         public void PlayOneShot(AudioClip clip)
         {
+            PlayOneShot(clip, 1f);
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
+            if (clip == null || !isActiveAndEnabled) return;
+            System.Console.WriteLine("[Audio] " + name + " plays " + clip.name);
         }
     }
 }

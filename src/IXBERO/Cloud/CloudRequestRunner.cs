@@ -10,6 +10,16 @@ namespace IXBERO.Cloud
     public static class CloudRequestRunner
     {
         private static Host _host;
+        private static int _running;
+
+        /// <summary>
+        /// Whether a cloud routine is still running (or has ended only this frame, so that what
+        /// waits on it has not resumed yet). The Player waits for this before it shows the screen.
+        /// </summary>
+        public static bool IsBusy
+        {
+            get { return _running > 0; }
+        }
 
         /// <summary>
         /// Starts the routine at once; the returned instruction keeps waiting until it has ended.
@@ -29,7 +39,15 @@ namespace IXBERO.Cloud
                 Object.DontDestroyOnLoad(hostObject);
                 _host = hostObject.AddComponent<Host>();
             }
-            _host.StartCoroutine(routine);
+            _host.StartCoroutine(Counted(routine));
+        }
+
+        private static IEnumerator Counted(IEnumerator routine)
+        {
+            _running++;
+            yield return routine;
+            yield return null;
+            _running--;
         }
 
         private static IEnumerator RunToEnd(IEnumerator routine, RoutineEnd done)

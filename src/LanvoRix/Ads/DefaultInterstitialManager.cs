@@ -1,23 +1,32 @@
 using System.Collections.Generic;
 using IXBERO.Core;
+using UnityEngine;
 
 namespace LanvoRix.Ads
 {
     /// <summary>
-    /// Shows an interstitial when a popup closes, from the first provider that has one ready.
-    /// The game's audio is muted while it shows.
+    /// Counts the popups that close and shows an interstitial, from the first provider that has
+    /// one ready, once PopupsClosedPerInterstitial popups have closed since the last one and at
+    /// least SecondsBetweenInterstitials have passed since it (or since the start). The game's
+    /// audio is muted while it shows.
     /// </summary>
     public abstract class DefaultInterstitialManager<T> : Singleton<T>, IInterstitialManager where T : DefaultInterstitialManager<T>, new()
     {
         private const InterstitialType PopupClosedType = InterstitialType.PopupClosed;
 
+        private const int PopupsClosedPerInterstitial = 3;
+        private const float SecondsBetweenInterstitials = 120f;
+
         private readonly IGameInterface _gameInterface;
         private readonly List<IInterstitialProvider> _providers = new List<IInterstitialProvider>();
 
         private IInterstitialProvider _showingProvider;
+        private int _popupsClosed;
+        private float _lastInterstitialTime;
 
         protected DefaultInterstitialManager()
         {
+            _lastInterstitialTime = Time.realtimeSinceStartup;
             _gameInterface = ServiceLocator.Find<IGameInterface>();
             if (_gameInterface != null)
             {
@@ -36,7 +45,9 @@ namespace LanvoRix.Ads
 
         public void OnPopupClosed(GUIView view)
         {
-            if (_showingProvider != null)
+            _popupsClosed++;
+            if (_showingProvider != null || _popupsClosed < PopupsClosedPerInterstitial
+                || Time.realtimeSinceStartup - _lastInterstitialTime < SecondsBetweenInterstitials)
             {
                 return;
             }
@@ -46,6 +57,8 @@ namespace LanvoRix.Ads
                 if (provider.AvailableForInterstitialType(PopupClosedType) && provider.IsInterstitialReady(PopupClosedType))
                 {
                     _showingProvider = provider;
+                    _popupsClosed = 0;
+                    _lastInterstitialTime = Time.realtimeSinceStartup;
                     if (provider.RequireOverlayForInterstitial(PopupClosedType))
                     {
                         _gameInterface.ShowFullscreenOverlay();

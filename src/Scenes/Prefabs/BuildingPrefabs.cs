@@ -9,7 +9,8 @@ namespace Scenes.Prefabs
     /// The building prefabs of buildings.txt, each named as its row (the prefab name is the
     /// building's storage and localization name): the building class of its kind on a tile of its
     /// size, with the Serializing and GridTileIconManager that Building uses. An unlock building
-    /// also gets the vehicle that travels from it once it is activated, and that vehicle's path.
+    /// also gets the vehicle that travels from it once it is activated, that vehicle's path, and
+    /// the horn that a tap on it sounds (CIGPlayOnClick).
     /// </summary>
     public static class BuildingPrefabs
     {
@@ -111,6 +112,11 @@ namespace Scenes.Prefabs
 
             SceneBuilder.SetField(unlock, "_vehiclePrefab", Vehicle(row.Name + "Vehicle"));
             SceneBuilder.SetField(unlock, "_vehiclePath", path);
+
+            // A tap on it sounds its horn.
+            CIGPlayOnClick horn = go.AddComponent<CIGPlayOnClick>();
+            SceneBuilder.SetField(horn, "SoundFx", SceneBuilder.Clip(row.Name + "Horn"));
+            SceneBuilder.SetField(horn, "clickable", go.GetComponent<Clickable>());
             return unlock;
         }
 

@@ -8,11 +8,12 @@ namespace Scenes.Prefabs
     /// <summary>
     /// An island of islands.txt as CIGIslandsManager loads it: the root with IsometricIsland,
     /// CityIsland (the shop's buildings), CIGExpansions (its blocks and buy signs), the Builder,
-    /// RoadBuilder and Destroyer, its IslandState, the drop chest's manager and a Serializing keyed
-    /// "&lt;Island&gt;Island"; below it the Grid of the island's cell types, saved under
-    /// "&lt;Island&gt;Grid", with its GridOverlay. The read-only copy shows another player's island:
-    /// its grid builds ReadOnlyWrapper copies, it sells no blocks and drops no chests, and it keeps
-    /// its records apart ("Visiting&lt;Island&gt;...").
+    /// RoadBuilder and Destroyer, its IslandState, the drop chest's manager, the spawner of its
+    /// creatures, its speech balloons and a Serializing keyed "&lt;Island&gt;Island"; below it the
+    /// Grid of the island's cell types, saved under "&lt;Island&gt;Grid", with its GridOverlay. The
+    /// read-only copy shows another player's island: its grid builds ReadOnlyWrapper copies, it
+    /// sells no blocks, drops no chests and has no creatures or balloons, and it keeps its records
+    /// apart ("Visiting&lt;Island&gt;...").
     /// </summary>
     public static class IslandPrefab
     {
@@ -84,6 +85,11 @@ namespace Scenes.Prefabs
                 SceneBuilder.SetField(dropChests, "_dropChestPrefab", dropChest);
                 SceneBuilder.SetField(dropChests, "_serializing", serializing);
                 SceneBuilder.SetField(dropChests, "_defaultFallbackDropChestLocations", new GridIndex[] { FallbackDropChestLocation(row) });
+
+                CIGCreatureSpawner creatures = root.AddComponent<CIGCreatureSpawner>();
+                SceneBuilder.SetField(creatures, "_creaturePrefab", IslandBuilder.FindPrefab(CreaturePrefab.Name).GetComponent<CIGMovingUnit>());
+
+                BalloonPrefabs.AddTo(root, isometricIsland);
             }
             return root;
         }

@@ -1,5 +1,6 @@
 // Stand-in for the YCoolSDK channel SDK: one ad node (banner, full-screen or rewarded video).
-// Loading reports the ad as loaded; showing reports it as opened, watched (rewarded) and closed, synchronously.
+// Loading reports the ad as loaded; showing reports it as opened, watched (rewarded) and closed, synchronously;
+// hiding prints a line.
 using System;
 using YCoolSDK.ChannelAds.Common;
 
@@ -34,8 +35,10 @@ namespace YCoolSDK.Channel
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>Hides the node's ad (a banner); prints "[YCoolSDK] HideChannelAds N".</summary>
         public void HideChannelAds()
         {
+            Console.WriteLine("[YCoolSDK] HideChannelAds " + _nodeIndex);
         }
     }
 }
