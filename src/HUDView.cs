@@ -371,12 +371,9 @@ public class HUDView : GUIView
 
     #region Starter Deals
 
-    /// <summary>
-    /// The visible flag is ignored; the starter deals timer's parent is always hidden.
-    /// </summary>
     public void SetStarterDealsTimer(bool visible)
     {
-        closeDeals();
+        _starterDealsHUDTimer.UpdateState(visible);
     }
 
 private void closeDeals()

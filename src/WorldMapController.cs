@@ -141,7 +141,7 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
         }
         
         SpinnerManager.Instance.PushSpinnerRequest(this);
-        CIGIslandsManager.Instance.LoadIsland(_lastIslandLoaded);
+        _loading = CIGIslandsManager.Instance.LoadIsland(_lastIslandLoaded);
         
         _hudStateInstance.View.Open();
     }

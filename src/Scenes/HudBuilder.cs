@@ -36,6 +36,7 @@ namespace Scenes
 
             GameObject arrow = SceneBuilder.Child(hud, "Arrow");
             arrow.AddComponent<Image>().sprite = SceneBuilder.Sprite("hud_arrow");
+            SceneBuilder.Text(arrow, "Sign").text = "v";
             arrow.SetActive(false);
             SceneBuilder.SetField(view, "_attentionArrow", arrow.GetComponent<RectTransform>());
             SceneBuilder.SetField(view, "_tutorialButtons", tutorialButtons);
@@ -185,8 +186,8 @@ namespace Scenes
         }
 
         /// <summary>
-        /// The bar over another player's island: their name and scores, home, like and the votes.
-        /// It sits beside the HUD view, which is closed while visiting.
+        /// The bar over another player's island: their name and scores, home, the world map, like and
+        /// the votes. It sits beside the HUD view, which is closed while visiting.
         /// </summary>
         private static VisitingIslandHUDBar BuildVisitingBar(GameObject canvas, HUDView view)
         {
@@ -202,6 +203,7 @@ namespace Scenes
             SceneBuilder.SetField(bar, "_scoreLabels", scoreLabels);
 
             SceneBuilder.Button(barObject, "HomeButton", view.OnHomeClicked);
+            SceneBuilder.Button(barObject, "WorldMapButton", view.OnWorldMapClicked);
             Button like = SceneBuilder.Button(barObject, "LikeButton", view.OnLikeClicked);
             SceneBuilder.SetField(view, "_likeButton", like);
             SceneBuilder.SetField(view, "_likeButtonImage", like.GetComponent<Image>());

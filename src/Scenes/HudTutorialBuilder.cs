@@ -72,6 +72,7 @@ namespace Scenes
             maskObject.AddComponent<Image>();
             TutorialMaskView mask = maskObject.AddComponent<TutorialMaskView>();
             GameObject hole = SceneBuilder.Child(maskObject, "Hole");
+            SceneBuilder.Text(hole, "Sign").text = "[ ]";
             GameObject holeBlocker = SceneBuilder.Child(hole, "HoleBlocker");
             holeBlocker.AddComponent<Image>();
             SceneBuilder.SetField(mask, "_hole", hole.GetComponent<RectTransform>());

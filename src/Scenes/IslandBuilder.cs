@@ -133,8 +133,9 @@ namespace Scenes
 
         /// <summary>
         /// The controller in the world; its map under the canvas, hidden until it is shown: a
-        /// full-screen map with a button per island and the camera that zooms between the overview
-        /// and an island. HudBuilder gives the controller the HUD state and visiting bar.
+        /// full-screen map with a button per island, the camera that zooms between the overview
+        /// and an island, and the spinner. HudBuilder gives the controller the HUD state and visiting
+        /// bar.
         /// </summary>
         private static void BuildWorldMap(GameSceneContext context, List<IslandCatalogue.IslandRow> islands)
         {
@@ -181,6 +182,12 @@ namespace Scenes
             SceneBuilder.SetField(controller, "_cameraTransition", transition);
             SceneBuilder.SetField(controller, "_islandButtons", buttons.ToArray());
             SceneBuilder.SetField(controller, "_canvasGroup", canvasGroup);
+
+            // Shown while the map loads an island.
+            GameObject spinner = SceneBuilder.Child(context.Canvas, "Spinner");
+            PopupParts.Label(spinner, "Text", "social_loading");
+            spinner.SetActive(false);
+            SceneBuilder.SetField(controller.gameObject.AddComponent<SpinnerManager>(), "_spinner", spinner);
         }
 
         private static WorldMapIslandButton IslandButton(GameObject map, Island island, Vector2 position)

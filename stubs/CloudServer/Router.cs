@@ -13,6 +13,7 @@ namespace CloudServer
         private readonly MessageService _messages;
         private readonly GameWebService _webService;
         private readonly PromoService _promo;
+        private readonly GameStateService _gameStates;
         private readonly NewsletterService _newsletter;
 
         public Router(CloudConfig config)
@@ -23,6 +24,7 @@ namespace CloudServer
             _messages = new MessageService(_accounts);
             _webService = new GameWebService(config);
             _promo = new PromoService(config);
+            _gameStates = new GameStateService(_accounts);
             _newsletter = new NewsletterService();
         }
 
@@ -67,6 +69,8 @@ namespace CloudServer
                 case "newsletter":
                     if (method == "POST" && n == 1) return _newsletter.Subscribe(exchange);
                     break;
+                case "gamestates":
+                    return _gameStates.Route(exchange, s);
                 case "promo":
                     if (method == "GET" && n == 2) return _promo.Games(s[1]);
                     break;

@@ -154,8 +154,6 @@ namespace Game.Tests
             using (GameHost game = new GameHost())
             {
                 GameSteps.EnterGame(game);
-                Assert.DoesNotContain("StarterDealsButton", game.Show());
-
                 OpenStarterDeals(game);
                 string offers = game.Show();
                 Assert.Contains("popup StarterDealsPopupState", offers);
@@ -342,14 +340,9 @@ namespace Game.Tests
             game.Session.Settle();
         }
 
-        /// <summary>
-        /// The HUD's starter-deals button is wired to this handler but kept hidden
-        /// (HUDView.SetStarterDealsTimer), so the handler is called as its click would.
-        /// </summary>
         private static void OpenStarterDeals(GameHost game)
         {
-            UnityEngine.Object.FindObjectOfType<HUDView>().OnStarterDealsClicked();
-            game.Session.Settle();
+            game.Run("click StarterDealsButton");
         }
 
         private static void BuyStarterDeal(GameHost game, string button)
