@@ -45,7 +45,7 @@ namespace UnityEngine
         public static string version { get; set; } = "1.2.13";
         public static string identifier { get; set; } = "com.example.citybuilder";
         public static string bundleIdentifier { get { return identifier; } }
-        public static string productName { get; set; } = "City Island";
+        public static string productName { get; set; } = "City Builder";
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }

@@ -407,7 +407,7 @@ namespace Game.Tests
             get { return SingletonMonobehaviour<CIGQuanoTroServices>.Instance; }
         }
 
-        /// <summary>From the social menu: the login popup, then the account creation on top of it.</summary>
+        /// <summary>From the social menu: the login popup, then the account creation on top of it; both close a moment after the server has taken it.</summary>
         private static void CreateAccount(GameHost game, string name)
         {
             game.Run("click YouButton");
@@ -415,6 +415,7 @@ namespace Game.Tests
             game.Run("type SSPCreatePopup/Window/UsernameField " + name);
             game.Run("type SSPCreatePopup/Window/PasswordField " + Password);
             game.Run("click CreateButton");
+            game.Run("wait 0.3");
         }
 
         private static void Login(GameHost game, string name, string password)
