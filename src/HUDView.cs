@@ -376,10 +376,6 @@ public class HUDView : GUIView
         _starterDealsHUDTimer.UpdateState(visible);
     }
 
-private void closeDeals()
-    {
-        _starterDealsHUDTimer.transform.parent.gameObject.SetActive(false);
-    }
     public void SetStarterDealsEndDateTime(DateTime endDateTime)
     {
         _starterDealsHUDTimer.SetEndDateTime(endDateTime);

@@ -70,7 +70,7 @@ namespace Scenes
 
             BuildIslands(context.World, islands, camera, buildings, dropChest);
             BuildOverlay(context.World, camera);
-            BuildWorldMap(context, islands);
+            BuildWorldMap(context);
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace Scenes
         /// and an island, and the spinner. HudBuilder gives the controller the HUD state and visiting
         /// bar.
         /// </summary>
-        private static void BuildWorldMap(GameSceneContext context, List<IslandCatalogue.IslandRow> islands)
+        private static void BuildWorldMap(GameSceneContext context)
         {
             WorldMapController controller = WorldChild(context.World, "WorldMapController").AddComponent<WorldMapController>();
 
