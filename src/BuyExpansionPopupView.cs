@@ -12,10 +12,15 @@ public class BuyExpansionPopupView : PopupBaseView
     [SerializeField]
     private LocalizedText _goldPriceLabel;
 
+    /// <summary>
+    /// Shows what BuyExpansionPopupState.BuyWith charges: ten times the block's Cash price, or
+    /// that amount / 10000 * 0.8 in Gold.
+    /// </summary>
     public void SetPrice(Currencies price)
     {
-        _cashPriceLabel.LocalizedString = Localization.Integer(price.GetValue("Cash"));
-        _goldPriceLabel.LocalizedString = Localization.Integer(price.GetValue("Gold"));
+        decimal cash = price.GetValue("Cash") * 10;
+        _cashPriceLabel.LocalizedString = Localization.Integer(cash);
+        _goldPriceLabel.LocalizedString = Localization.Integer(cash / 10000 * (decimal)0.8f);
     }
 
     public void OnBuyWithCashClicked()

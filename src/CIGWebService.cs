@@ -95,6 +95,7 @@ public sealed class CIGWebService : SingletonMonobehaviour<CIGWebService>, IWebS
 
     private void Start()
     {
+        ServiceLocator.RegistorServiceObject<IWebService>(this);
         StartCoroutine(PullLoop());
     }
 
@@ -143,6 +144,7 @@ public sealed class CIGWebService : SingletonMonobehaviour<CIGWebService>, IWebS
         }
 
         Read(data.Obj);
+        HandEventTokensOn();
         if (PullRequestCompleted != null)
         {
             PullRequestCompleted();
@@ -193,6 +195,24 @@ public sealed class CIGWebService : SingletonMonobehaviour<CIGWebService>, IWebS
         {
             _sale = JSONParse.StringField(sale.Obj, "types", string.Empty);
             _saleExpiry = expiry;
+        }
+    }
+
+    /// <summary>
+    /// The attribution tokens among the properties go to EdwinServerEventHandler.
+    /// </summary>
+    private void HandEventTokensOn()
+    {
+        string tokens;
+        if (_properties.TryGetValue("adjust_tokens", out tokens))
+        {
+            string registeredToken;
+            _properties.TryGetValue("adjust_registered_token", out registeredToken);
+            EdwinServerEventHandler.HandleAdjust(tokens, registeredToken);
+        }
+        if (_properties.TryGetValue("adwords_tokens", out tokens))
+        {
+            EdwinServerEventHandler.HandleAdwords(tokens);
         }
     }
 

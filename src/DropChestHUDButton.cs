@@ -1,4 +1,6 @@
+using System;
 using CIG.Extensions;
+using CIG.Translation;
 using IXBERO.Core;
 using UnityEngine;
 
@@ -13,10 +15,13 @@ public class DropChestHUDButton : MonoBehaviour
     private GameObject _dropChestTimer;
     [SerializeField]
     private GameObject _dropChestCheck;
+    [SerializeField]
+    private LocalizedText _dropChestTimeLabel;
     #endregion
 
     #region Fields
     private CIGDropChestManager _manager;
+    private GenericPopupRequest _timerPopupRequest;
     #endregion
 
     #region MonoBehaviour Methods
@@ -82,6 +87,7 @@ public class DropChestHUDButton : MonoBehaviour
 
     private void TimerPopupClosed()
     {
+        _timerPopupRequest = null;
         this.CancelInvoke(ShowOrUpdateTimerPopup);
     }
 
@@ -91,7 +97,26 @@ public class DropChestHUDButton : MonoBehaviour
         {
             SingletonMonobehaviour<PopupManager>.Instance.CloseRecursive(true);
             TimerPopupClosed();
+            return;
         }
+
+        ILocalizedString title = Localization.Key("drop_chest");
+        ILocalizedString body = Localization.Format(Localization.Key("drop_chest_time_left"), RemainingTime());
+        GenericPopupState popup = FindObjectOfType<GenericPopupState>();
+        if (_timerPopupRequest == null)
+        {
+            _timerPopupRequest = new GenericPopupRequest(title, body, null, null, null, null, null, TimerPopupClosed);
+            SingletonMonobehaviour<PopupManager>.Instance.RequestPopup(_timerPopupRequest);
+        }
+        else if (popup.Request == _timerPopupRequest)
+        {
+            ((GenericPopupView)popup.View).UpdateInfo(title, body, null, null, null, true);
+        }
+    }
+
+    private ILocalizedString RemainingTime()
+    {
+        return Localization.TimeSpan(TimeSpan.FromSeconds(_manager.RemainingTimeUntilDrop), false);
     }
     private void UpdateButton()
     {
@@ -138,6 +163,7 @@ public class DropChestHUDButton : MonoBehaviour
 
     private void UpdateDropTime()
     {
+        _dropChestTimeLabel.LocalizedString = RemainingTime();
     }
 
     #endregion

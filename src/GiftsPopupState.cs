@@ -25,6 +25,7 @@ public class GiftsPopupState : PopupBaseState
     private const string CloudStorageKey = "sspStorage";
 
     private FriendsController _friends;
+    private SSPStorageController _cloudStorage;
     private GiftController _gifts;
     private readonly List<IGift> _inbox = new List<IGift>();
     private bool _busy;
@@ -51,8 +52,8 @@ public class GiftsPopupState : PopupBaseState
         var playernames = new PlayernameController(services.quanoTroGameId, BuildVersion, MultiplatformManager.Instance.NativeBindings.UniqueID);
         var messages = new MessageController(playernames, services.quanoTroGameId, BuildVersion);
         Storage forever = Storage.Get(StorageLifecycle.Forever);
-        var cloudStorage = new SSPStorageController(forever.GetDictionary(CloudStorageKey), messages, playernames);
-        _gifts = new GiftController(cloudStorage, messages, playernames, forever.GetDictionary(GiftsStorageKey));
+        _cloudStorage = new SSPStorageController(forever.GetDictionary(CloudStorageKey), messages, playernames);
+        _gifts = new GiftController(_cloudStorage, messages, playernames, forever.GetDictionary(GiftsStorageKey));
         _friends = new FriendsController(playernames, forever.GetDictionary(FriendsStorageKey));
         _inbox.Clear();
         Refresh();
@@ -113,12 +114,14 @@ public class GiftsPopupState : PopupBaseState
     }
 
     /// <summary>
-    /// Fetches the friends, the requests and the gifts, and shows them with the message, or with
+    /// Joins the player's cloud storage from the server (the local copy stays when that fails),
+    /// fetches the friends, the requests and the gifts, and shows them with the message, or with
     /// a word that no gift waits.
     /// </summary>
     private IEnumerator RefreshRoutine(ILocalizedString message)
     {
         GiftsView.ShowMessage(Localization.Key("social_loading"));
+        yield return _cloudStorage.Load();
         CloudRequest<FriendErrors?> lists = _friends.RefreshLists();
         yield return lists;
         if (lists.Error.HasValue)

@@ -232,6 +232,13 @@ public class HUDState : State
     public void QuitTutorial()
     {
         SingletonMonobehaviour<CIGTutorialManager>.Instance.QuitTutorial();
+        // The advisor's bubble is found only while it shows.
+        TutorialDialog dialog = FindObjectOfType<TutorialDialog>();
+        if (dialog != null)
+        {
+            dialog.Hide();
+        }
+        HudView.HideArrow();
         CheckTutorialButton();
     }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using IXBERO.Core;
 using LanvoRix;
 using UnityEngine;
@@ -61,10 +63,23 @@ public class ShopPopupState : PopupBaseState
         bool isGold = product.Currencies.Contains("Gold");
         if (product.Price <= 0m)
         {
-            // Free pack: the currency is given once the rewarded video has been watched.
+            // Free pack: the currency is given once the rewarded video has been watched; the gold
+            // pack is given at once as the daily reward when it was last taken yesterday.
             if (isGold)
             {
-                GarletraSDKManager.instance.WatchVideoSuccess(() => GarletraSDKManager.instance.AddGold_CranePurchase(product.Currencies.GetValue("Gold")), FreeGoldVideoNode);
+                Action takeGold = () =>
+                {
+                    PlayerPrefs.SetString("GoldFreeLastLogIn", DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture));
+                    GarletraSDKManager.instance.AddGold_CranePurchase(product.Currencies.GetValue("Gold"));
+                };
+                if (ShopView.CheckGoldFreeLastLogIn() == 1)
+                {
+                    takeGold();
+                }
+                else
+                {
+                    GarletraSDKManager.instance.WatchVideoSuccess(takeGold, FreeGoldVideoNode);
+                }
             }
             else
             {

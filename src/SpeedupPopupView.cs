@@ -1,8 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+
 /// <summary>
 /// Speedup popup view.
 /// </summary>
 public class SpeedupPopupView : PopupBaseView
 {
+	[SerializeField]
+	private Text _costLabel = null;
+
 	///---------------------------------------------------------------------------------------------
 	// ON CLICK EVENT HANDLERS
 	///---------------------------------------------------------------------------------------------
@@ -31,10 +37,11 @@ public class SpeedupPopupView : PopupBaseView
 		}
 	}
     /// <summary>
-    /// Receives the gold cost from SpeedupPopupState.Enter but currently displays nothing.
+    /// Shows the gold cost from SpeedupPopupState.Enter.
     /// </summary>
     public void UpdateInfo(string cost)
     {
+        _costLabel.text = cost;
     }
 
 }

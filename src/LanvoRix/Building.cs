@@ -120,7 +120,14 @@ namespace LanvoRix
 
         public double DemolishTimeLeft
         {
-            get { return _state == BuildingState.Demolishing ? Math.Max(0d, _demolishEnd - Timing.time) : 0d; }
+            get
+            {
+                if (_state == BuildingState.WaitingForDemolishing)
+                {
+                    return Destroyer.GetTimeTillDestroyed(this);
+                }
+                return _state == BuildingState.Demolishing ? Math.Max(0d, _demolishEnd - Timing.time) : 0d;
+            }
         }
 
         /// <summary>

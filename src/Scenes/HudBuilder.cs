@@ -182,6 +182,7 @@ namespace Scenes
             dropChestCheck.AddComponent<Image>();
             SceneBuilder.SetField(dropChestButton, "_dropChestTimer", dropChestTimer);
             SceneBuilder.SetField(dropChestButton, "_dropChestCheck", dropChestCheck);
+            SceneBuilder.SetField(dropChestButton, "_dropChestTimeLabel", SceneBuilder.Label(dropChestTimer, "Time"));
             SceneBuilder.SetField(view, "_dropChestButton", dropChestButton);
         }
 

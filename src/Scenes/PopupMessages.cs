@@ -59,7 +59,8 @@ namespace Scenes
             GameObject window = PopupParts.Window(view);
 
             PopupParts.Label(window, "Title", "speedup");
-            PopupParts.Button(window, "ConfirmButton", view.OnConfirmClicked, "ok");
+            Button confirm = PopupParts.Button(window, "ConfirmButton", view.OnConfirmClicked, "ok");
+            SceneBuilder.SetField(view, "_costLabel", SceneBuilder.Text(confirm.gameObject, "Cost"));
             PopupParts.Button(window, "CancelButton", view.OnCancelClicked, "not_now");
         }
 

@@ -28,6 +28,9 @@ namespace Scenes
             BuildLeaderboards(context);
         }
 
+        /// <summary>
+        /// No MoreGamesButton: the code keeps other games off, so their popup never opens.
+        /// </summary>
         private static void BuildQuanoTroMenu(GameSceneContext context)
         {
             QuanoTroMenuPopupView view = PopupParts.View<QuanoTroMenuPopupView>(context, "QuanoTroMenuPopup");
@@ -38,7 +41,6 @@ namespace Scenes
             PopupParts.Button(window, "YouButton", view.OnYouClicked, "SSP_MENU_YOU");
             Button gifts = PopupParts.Button(window, "GiftsButton", view.OnGiftsClicked, "gifts");
             SceneBuilder.SetField(view, "_giftsButton", gifts.gameObject);
-            PopupParts.Button(window, "MoreGamesButton", view.OnMoreGamesClicked, "MORE_GAMES_BUTTON_LABEL");
             PopupParts.Button(window, "NewsletterButton", view.OnNewsletterClicked, "newsletter");
             PopupParts.Button(window, "FAQButton", view.OnFAQClicked, "faq");
             PopupParts.CloseButton(window, view);

@@ -129,8 +129,7 @@ namespace Game.Tests
                 Assert.Contains("text Canvas/SettingsPopup/Window/Title: Einstellungen", screen);
                 Assert.Contains("text Canvas/HUD/TopBar/CashBar/Amount: 2.000", screen);
                 Assert.Contains("text Canvas/HUD/Stats/Happiness/Value: 100 %", screen);
-                // A key that the German strings lack shows as the key.
-                Assert.Equal("build_purchase_succeeded_title", Localization.Key("build_purchase_succeeded_title").Translate());
+                Assert.Equal("Kauf erfolgreich", Localization.Key("build_purchase_succeeded_title").Translate());
 
                 game.Restart();
                 GameSteps.EnterGame(game);

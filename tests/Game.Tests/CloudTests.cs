@@ -32,7 +32,10 @@ namespace Game.Tests
                     Assert.True(Services.IsRegisteredInstall());
 
                     game.Run("click SocialButton");
-                    Assert.Contains("FriendCode: Your friend code: " + SingletonMonobehaviour<CIGWebService>.Instance.UserKey, game.Show());
+                    string menu = game.Show();
+                    Assert.Contains("FriendCode: Your friend code: " + SingletonMonobehaviour<CIGWebService>.Instance.UserKey, menu);
+                    Assert.Contains("FAQButton/Text: FAQ", menu);
+                    Assert.DoesNotContain("MoreGamesButton", menu);
                     CreateAccount(game, "ann");
                     string screen = game.Show();
                     Assert.DoesNotContain("popup SSPCreatePopupState", screen);
@@ -187,6 +190,42 @@ namespace Game.Tests
 
                 JsonNode cloudStorage = new RemotePlayer(cloud.Url, "ann", false).Inbox("SSP_Gift_Storage")[0]["data"];
                 Assert.Equal("gift-1", (string)cloudStorage["Claimed_Gifts"][0]);
+            }
+        }
+
+        [Fact]
+        public void AGiftClaimedOnOneInstallIsNotOfferedOnTheSamePlayersOtherInstall()
+        {
+            using (CloudServerFixture cloud = new CloudServerFixture())
+            {
+                RemotePlayer ann = new RemotePlayer(cloud.Url, "ann");
+                using (GameHost game = new GameHost())
+                {
+                    GameSteps.EnterGame(game);
+                    game.Run("click SocialButton");
+                    CreateAccount(game, "bob");
+                    ann.Friends("invite", "bob");
+                    game.Run("click GiftsButton");
+                    game.Run("click AcceptButton");
+                    ann.SendGift(Services.GetPlayerUuid(), "gift-1");
+                    game.Run("click " + GiftsContent + "RefreshButton");
+                    game.Run("click ClaimButton");
+                    Assert.Contains("Message: You received 5 Gold!", game.Show());
+                }
+
+                using (GameHost game = new GameHost())
+                {
+                    GameSteps.EnterGame(game);
+                    decimal gold = GameSteps.GameState.Balance.GetValue("Gold");
+                    game.Run("click SocialButton");
+                    game.Run("click YouButton");
+                    Login(game, "bob", Password);
+                    game.Run("click GiftsButton");
+                    string screen = game.Show();
+                    Assert.Contains("Message: No gifts for you right now.", screen);
+                    Assert.DoesNotContain("ClaimButton", screen);
+                    Assert.Equal(gold, GameSteps.GameState.Balance.GetValue("Gold"));
+                }
             }
         }
 
@@ -361,7 +400,7 @@ namespace Game.Tests
                 {
                     game.Run("click GiftsPopup/Window/CloseButton");
                     game.Run("click GiftsButton");
-                    Assert.Contains("POST /login/friends -> 401", console.Text);
+                    Assert.Contains("POST /login/messages -> 401", console.Text);
                     Assert.Contains("Message: Log in or create an account to send and receive gifts.", game.Show());
                     Assert.False(Services.IsLogedInAndLinked());
                 }

@@ -59,7 +59,9 @@ namespace Game.Tests
                 game.Run("tap 15 5");
                 string popup = game.Show();
                 Assert.Contains("popup BuyExpansionPopupState", popup);
-                Assert.Contains("text Canvas/BuyExpansionPopup/Window/BuyWithCashButton/Price: 1,250", popup);
+                Assert.Contains("text Canvas/BuyExpansionPopup/Window/Title: Buy Land", popup);
+                Assert.Contains("text Canvas/BuyExpansionPopup/Window/BuyWithCashButton/Price: 12,500", popup);
+                Assert.Contains("text Canvas/BuyExpansionPopup/Window/BuyWithGoldButton/Price: 1\n", popup);
 
                 game.Run("click BuyWithGoldButton");
 
@@ -308,7 +310,11 @@ namespace Game.Tests
             {
                 Enter(game);
                 game.Run("click DropChestButton");
-                Assert.Contains("drop chest in", game.Show());
+                string screen = game.Show();
+                Assert.Contains("drop chest in", screen);
+                Assert.Contains("text Canvas/HUD/DropChestButton/Timer/Time: 23h 59m", screen);
+                Assert.Contains("text Canvas/GenericPopup/Window/Body: The next chest drops in 23h 59m.", screen);
+                game.Run("click GenericPopup/Window/CloseButton");
                 game.Restart();
                 Enter(game);
                 Assert.Equal(CIGDropChestManager.ChestState.Timer, DropChests().State);

@@ -223,7 +223,9 @@ namespace Game.Tests
                 Assert.Contains("text Canvas/HUD/SpeedupButton/Cost: " + cost.GetValue("Gold"), game.Show());
 
                 game.Run("click SpeedupButton");
-                Assert.Contains("popup SpeedupPopupState", game.Show());
+                string popup = game.Show();
+                Assert.Contains("popup SpeedupPopupState", popup);
+                Assert.Contains("text Canvas/SpeedupPopup/Window/ConfirmButton/Cost: " + cost.GetValue("Gold"), popup);
                 game.Run("click ConfirmButton");
 
                 string screen = game.Show();

@@ -79,12 +79,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A player the attribution server marked as worth asking levels up a minute into the
-        /// session and closes the level-up popup.
+        /// A player whose web service pull brought a new attribution token levels up a minute
+        /// into the session and closes the level-up popup.
         /// </summary>
         private static void LevelUpAsAPlayerWorthAsking(GameHost game)
         {
-            Rating.UserInterestingForReview = true;
+            Assert.True(Rating.UserInterestingForReview);
             EngineLoop.Skip(60f);
             GameSteps.GameState.EarnCurrencies(new Currencies("XP", 20), null);
             game.Run("click Canvas/LevelUpPopup/Window/CloseButton");
@@ -393,6 +393,7 @@ namespace Game.Tests
             [Fact]
         public void AFlaggedLevelUpLeadsToTheRatingPromptAndYesOpensTheStore()
         {
+            using (CloudServerFixture cloud = new CloudServerFixture())
             using (ConsoleCapture console = new ConsoleCapture())
             using (GameHost game = new GameHost())
             {
@@ -415,6 +416,7 @@ namespace Game.Tests
         [Fact]
         public void NotReallyLeadsToTheFeedbackPopupAndStopsAsking()
         {
+            using (CloudServerFixture cloud = new CloudServerFixture())
             using (ConsoleCapture console = new ConsoleCapture())
             using (GameHost game = new GameHost())
             {
@@ -436,6 +438,7 @@ namespace Game.Tests
         [Fact]
         public void TheRatingPromptWaitsForAQuietMomentAndOnlyForPlayersWorthAsking()
         {
+            using (CloudServerFixture cloud = new CloudServerFixture())
             using (GameHost game = new GameHost())
             {
                 GameSteps.EnterGame(game);

@@ -132,7 +132,7 @@ namespace Game.Tests
                 Assert.Equal(3, Count(screen, "BuildDemolishItem:House/TimeLeft: "));
 
                 game.Run("click SpeedupButton");
-                Assert.Contains("text Canvas/GenericPopup/Window/Body: Speed up for 250 cash?", game.Show());
+                Assert.Contains("text Canvas/GenericPopup/Window/Body: Speed up for 750 cash?", game.Show());
                 game.Run("click GenericPopup/Window/GreenButton");
 
                 screen = game.Show();
@@ -140,9 +140,9 @@ namespace Game.Tests
                 Assert.DoesNotContain("Badge", screen);
                 Assert.DoesNotContain("popup BulldozerQueuePopupState", screen);
                 Assert.False(IsometricIsland.Current.destroyer.IsDestroying);
-                Assert.Equal(cash - 250, GameSteps.GameState.Balance.GetValue("Cash"));
+                Assert.Equal(cash - 750, GameSteps.GameState.Balance.GetValue("Cash"));
                 Assert.Equal(3, Demolished);
-                Assert.Equal(250, Stats.GetValue<int>(CIGGameStats.CashSpentBulldozerQueueKey, 0));
+                Assert.Equal(750, Stats.GetValue<int>(CIGGameStats.CashSpentBulldozerQueueKey, 0));
             }
         }
 

@@ -47,9 +47,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FreeGoldPackReadsAsTheDailyRewardTheDayAfterItsLastClaim()
+        public void FreeGoldPackIsTheDailyRewardWithoutAVideoTheDayAfterItsLastClaim()
         {
             using (GameHost game = new GameHost())
+            using (ConsoleCapture console = new ConsoleCapture())
             {
                 PlayerPrefs.SetString("GoldFreeLastLogIn", DateTime.Now.AddDays(-1).ToString("yyyyMMdd", CultureInfo.InvariantCulture));
                 PlayerPrefs.Save();
@@ -57,8 +58,15 @@ namespace Game.Tests
                 GameSteps.EnterGame(game);
 
                 game.Run("click GoldButton");
-
                 Assert.Contains(Packs + "/Button/Price: Daily Reward", game.Show());
+                game.Run("click " + Packs + "/Button");
+                Assert.Equal(70m, Balance("Gold"));
+                Assert.DoesNotContain("给奖励:2", console.Text);
+                Assert.Equal(DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture), PlayerPrefs.GetString("GoldFreeLastLogIn", ""));
+
+                game.Run("click " + Packs + "/Button");
+                Assert.Contains("[YCoolSDK] 给奖励:2", console.Text);
+                Assert.Equal(120m, Balance("Gold"));
             }
         }
 

@@ -86,11 +86,14 @@ namespace Game.Tests
         {
             using (GameHost game = new GameHost())
             {
-                EnterTheTutorial(game);
+                Assert.Contains("TutorialBubble", EnterTheTutorial(game));
                 game.Run("click QuitTutorialButton");
 
                 Assert.True(CIGTutorialManager.Instance.IsFinished);
-                Assert.DoesNotContain("QuitTutorialButton", game.Show());
+                string quit = game.Show();
+                Assert.DoesNotContain("QuitTutorialButton", quit);
+                Assert.DoesNotContain("TutorialBubble", quit);
+                Assert.DoesNotContain("HUD/Arrow", quit);
                 game.Restart();
                 string screen = EnterTheTutorial(game);
                 Assert.True(CIGTutorialManager.Instance.IsFinished);

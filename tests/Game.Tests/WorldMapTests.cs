@@ -86,6 +86,9 @@ namespace Game.Tests
                 Assert.Equal(50, IsometricIsland.Current.GetComponent<IslandState>().Transport);
                 Assert.Single(UnityEngine.Object.FindObjectsOfType<PathFollowingVehicle>());
                 Assert.Contains("tile HarbourToBountyBreeze at (28,15) cells (27,14)-(28,15) size 2x2 level 1", game.Show());
+                game.Run("tap 28 15");
+                Assert.Contains("GoToIslandButton/Text: Go to Island", game.Show());
+                game.Run("click UnlockBuildingPopup/Window/CloseButton");
 
                 OpenMapAndChoose(game, "BountyBreezeButton");
                 game.Run("wait 1");
