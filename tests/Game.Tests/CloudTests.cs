@@ -308,6 +308,53 @@ namespace Game.Tests
                 bob.Friends("invite", "ann");
                 game.Run("click " + GiftsContent + "RefreshButton");
                 Assert.Contains("Requests/Items/FriendItem(Clone)/Name: bob", game.Show());
+
+                // The player blocks cat on another install; a refresh shows it here too.
+                new RemotePlayer(cloud.Url, "ann", false).Friends("block", "cat");
+                game.Run("click " + GiftsContent + "RefreshButton");
+                Assert.Contains("Blocked/Items/FriendItem(Clone)/Name: cat", game.Show());
+            }
+        }
+
+        [Fact]
+        public void GiftListsKeptAsAnotherTypeAreReplacedByEmptyOnes()
+        {
+            using (GameHost game = new GameHost())
+            {
+                var playernames = new PlayernameController("cig3free", 15019, string.Empty);
+                var messages = new MessageController(playernames, "cig3free", 15019);
+                var contents = new Dictionary<string, object> { { "Claimed_Gifts", new List<string>() }, { "Sent_Gifts", new Dictionary<string, string>() } };
+                var cloudStorage = new Dictionary<string, object> { { playernames.PlayerUuid, new Dictionary<string, object> { { "SSP_Gift_Storage", contents } } } };
+                var gifts = new GiftController(new SSPStorageController(cloudStorage, messages, playernames), messages, playernames,
+                    new Dictionary<string, object> { { "PlayerIndependentSendGifts", new Dictionary<string, string>() } });
+
+                Assert.True(gifts.CanSendGift(new Friend("bob-uuid", "bob", null)));
+                Wait(game, gifts.ClaimGifts(new List<IGift> { new Gift("gift-1", "bob", "Gold", 5) }));
+                Assert.IsType<List<object>>(contents["Claimed_Gifts"]);
+            }
+        }
+
+        [Fact]
+        public void AnInstallRegistrationWithoutAConnectionEndsInNoInternet()
+        {
+            string previousUrl = Environment.GetEnvironmentVariable("CLOUD_URL");
+            try
+            {
+                string url;
+                using (CloudServerFixture cloud = new CloudServerFixture())
+                {
+                    url = cloud.Url;
+                }
+                Environment.SetEnvironmentVariable("CLOUD_URL", url);
+                using (GameHost game = new GameHost())
+                {
+                    var playernames = new PlayernameController("cig3free", 15019, string.Empty);
+                    Assert.Equal(PlayernameErrors.NoInternet, Wait(game, playernames.RegisterInstall()).Error);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CLOUD_URL", previousUrl);
             }
         }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using CIG.Translation;
 using IXBERO.Core;
+using IXBERO.Scheduling;
 using IXBERO.Storage;
 using LanvoRix;
 using UnityEngine;
@@ -187,6 +188,18 @@ namespace Game.Tests
                 Assert.Contains("pausesaved", File.ReadAllText(player));
                 game.Run("resume");
                 Assert.Contains("scene Game", game.Show());
+            }
+        }
+
+        [Fact]
+        public void AtDoubleSpeedAGameTimeAheadIsReachedInHalfTheRealTime()
+        {
+            using (GameHost game = new GameHost())
+            {
+                GameSteps.EnterGame(game);
+                Timing.scale = 2.0;
+                DateTime expected = DateTime.UtcNow.AddSeconds(50);
+                Assert.InRange(Timing.ToUtc(Timing.time + 100), expected.AddSeconds(-1), expected.AddSeconds(1));
             }
         }
 

@@ -550,6 +550,46 @@ namespace IXBERO.Cloud {
 			else {
 				yield return FriendError(invitesReq.Error);
 			}
+
+            var blockedReq = ApiRequest.Get(String.Format(BlockedCall, ServerUrl, _playernameController.PlayerUuid, _accessToken.Token));
+            yield return blockedReq;
+			if (blockedReq.Result != null) {
+				var success = false;
+				var jblocked = Json.Decode(blockedReq.Result.Data.ToString(), ref success);
+				if (success) {
+					var tmpBlocked = FriendNameFromJson(jblocked, BlockedKey);
+					if (tmpBlocked != null) {
+						blocked = ObjectList(tmpBlocked);
+					}
+				}
+				else {
+                    Debug.LogError(string.Format("Api call {0} return unexpected json!", BlockedCall));
+                    yield return new YieldError<FriendErrors?>(FriendErrors.GeneralError);
+				}
+			}
+			else {
+				yield return FriendError(blockedReq.Error);
+			}
+
+            var invitedReq = ApiRequest.Get(String.Format(InvitedCall, ServerUrl, _playernameController.PlayerUuid, _accessToken.Token));
+            yield return invitedReq;
+			if (invitedReq.Result != null) {
+				var success = false;
+				var jinvited = Json.Decode(invitedReq.Result.Data.ToString(), ref success);
+				if (success) {
+					var tmpInvited = FriendNameFromJson(jinvited, InvitedKey);
+					if (tmpInvited != null) {
+						invited = ObjectList(tmpInvited);
+					}
+				}
+				else {
+                    Debug.LogError(string.Format("Api call {0} return unexpected json!", InvitedCall));
+                    yield return new YieldError<FriendErrors?>(FriendErrors.GeneralError);
+				}
+			}
+			else {
+				yield return FriendError(invitedReq.Error);
+			}
 		}
 		
 		private YieldError<FriendErrors?> FriendError(ApiError error) {

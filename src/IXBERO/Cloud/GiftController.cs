@@ -68,9 +68,7 @@ namespace IXBERO.Cloud {
             get {
                 if (!CurrentStorage.ContainsKey (SSP_Gift_ClaimedGiftsKey) ||
                     !(CurrentStorage[SSP_Gift_ClaimedGiftsKey] is List<object>)) {
-                    // Add throws if the key already exists with another type; only a missing key
-                    // passes through safely.
-                    CurrentStorage.Add (SSP_Gift_ClaimedGiftsKey, new List<object>());
+                    CurrentStorage[SSP_Gift_ClaimedGiftsKey] = new List<object>();
                 }
                 return (List<object>)CurrentStorage[SSP_Gift_ClaimedGiftsKey];
             }
@@ -83,7 +81,7 @@ namespace IXBERO.Cloud {
             get {
                 if (!_playerIndependentStorage.ContainsKey (PlayerIndependentSendGifts_Key) ||
                     !(_playerIndependentStorage[PlayerIndependentSendGifts_Key] is Dictionary<string, object>)) {
-                    _playerIndependentStorage.Add (PlayerIndependentSendGifts_Key, new Dictionary<string, object>());
+                    _playerIndependentStorage[PlayerIndependentSendGifts_Key] = new Dictionary<string, object>();
                 }
                 return (Dictionary<string, object>)_playerIndependentStorage[PlayerIndependentSendGifts_Key];
             }
@@ -106,7 +104,7 @@ namespace IXBERO.Cloud {
             get {
                 if (!CurrentStorage.ContainsKey (Sent_Gifts_Key) ||
                     !(CurrentStorage[Sent_Gifts_Key] is Dictionary<string, object>)) {
-                    CurrentStorage.Add (Sent_Gifts_Key, new Dictionary<string, object>());
+                    CurrentStorage[Sent_Gifts_Key] = new Dictionary<string, object>();
                 }
                 return (Dictionary<string, object>)CurrentStorage[Sent_Gifts_Key];
             }

@@ -153,7 +153,7 @@ namespace IXBERO.Cloud
             }
             private set
             {
-                storage[LeaderboardPageKey] = value;
+                storage[VotesResetAtKey] = value;
             }
         }
 
@@ -168,7 +168,7 @@ namespace IXBERO.Cloud
             }
             private set
             {
-                storage[LeaderboardPageKey] = value;
+                storage[VotesLeftKey] = value;
             }
         }
 

@@ -494,8 +494,7 @@ namespace IXBERO.Cloud {
 		public CloudRequest<PlayernameErrors?> RegisterInstall()
 		{
 			// Only one registration coroutine runs at a time; repeat callers get the same request
-			// back until its end clears the lock. On a non-object response the lock is never
-			// cleared, so later calls return that finished request and do not retry.
+			// back until its end clears the lock.
 			if (_registeringLock == null) {
 				_registeringLock = new CloudRequest<PlayernameErrors?> (CoRegisterInstall ());
 			}
@@ -524,15 +523,18 @@ namespace IXBERO.Cloud {
 						_registeringLock = null;
 					} else {
 						Debug.LogError (request + " returned " + dataObject.Type + " but was expecting " + JSONValueType.Object);
+						_registeringLock = null;
 						yield return new YieldError<PlayernameErrors?> (PlayernameErrors.GeneralError);
 					}
 				} else if (!req.Error.NoInternet) {
 					//Error handling
 					Debug.LogError ("PlayernameController.CoRegisterInstall failed with: " + req.Error.Error);
 					_registeringLock = null;
+					yield return new YieldError<PlayernameErrors?> (PlayernameErrors.GeneralError);
 				} else {
 					Debug.LogWarning (string.Format ("PlayernameController.CoRegisterInstall failed with no internet: '{0}'", req.Error.Error));
 					_registeringLock = null;
+					yield return new YieldError<PlayernameErrors?> (PlayernameErrors.NoInternet);
 				}
 			}
 		}
@@ -643,7 +645,7 @@ namespace IXBERO.Cloud {
 
 		private JSONValue jsonDeviceInfo(){
 			var obj = new JSONObject();
-			obj.Add("devicePlatform", new JSONValue(SystemInfo.deviceModel));
+			obj.Add("devicePlatform", new JSONValue(Application.platform.ToString()));
 			obj.Add("deviceHardware", new JSONValue(SystemInfo.deviceModel));
 			obj.Add("deviceOs",new JSONValue(SystemInfo.operatingSystem));
 			obj.Add("deviceType",new JSONValue(SystemInfo.deviceType.ToString()));

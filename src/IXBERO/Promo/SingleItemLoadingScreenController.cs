@@ -41,7 +41,7 @@ namespace IXBERO.Promo {
         }
 
         IEnumerator WaitForIconDownload() {
-            yield return _item != null && _item.AppIcon != null;
+            yield return new WaitUntil(() => _item != null && _item.AppIcon != null);
             Show();
         }
 

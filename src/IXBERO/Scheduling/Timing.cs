@@ -129,7 +129,7 @@ namespace IXBERO.Scheduling
 
 		DateTime ToUtc_internal (double seconds)
 		{
-			var ticks = (long)(seconds * 10000000 - BaseTime + StartTicks);
+			var ticks = (long)((seconds * 10000000 - BaseTime) / GameScale + StartTicks);
 
 			return new DateTime (ticks);
 		}
