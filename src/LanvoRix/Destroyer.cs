@@ -133,9 +133,10 @@ namespace LanvoRix
             if (IsDestroying)
             {
                 Debug.LogWarning("Cant set a new building to be destroyed. The destroyer is already destroying another building");
+                _currentlyDestroying.DestroyedEvent -= EndCurrentDestroyAction;
             }
-            // The previous building is overwritten even after the warning and its DestroyedEvent
-            // handler stays attached.
+            // The previous building is overwritten even after the warning; its DestroyedEvent
+            // handler is detached so that its end does not end the new demolition.
             _currentlyDestroying = building;
             _currentlyDestroying.DestroyedEvent += EndCurrentDestroyAction;
         }

@@ -166,7 +166,10 @@ namespace LanvoRix
                 var n = _additionalPrefabs.Count;
                 for (int i = 0; i < n; i++)
                 {
-                    Register(_additionalPrefabs[i]);
+                    if (_additionalPrefabs[i] != null)
+                    {
+                        Register(_additionalPrefabs[i]);
+                    }
                 }
             }
 

@@ -354,9 +354,7 @@ namespace LanvoRix
             if (clamp) {
                 result.u = Mathf.Clamp(result.u, 0, this.size.u - 1);
             } else if (result.u < 0 || result.u >= this.size.u) {
-                // Without clamp an out-of-range u becomes 0 instead of invalid, whereas an
-                // out-of-range v below returns GridIndex.invalid.
-                result.u = 0;
+                return GridIndex.invalid;
             }
 
             float v = pos.y - islandCoordinate.y - 0.5f * (+islandCoordinate.x - pos.x);

@@ -242,7 +242,7 @@ namespace LanvoRix
 		public void UpdateSortingOrder () {
             // A fixed order ignores position and uses only orderOffset; the extra +1 keeps the
             // main sprite one above the base so children can go above or below it.
-            int baseOrderOffset = (this.fixedOrder ? 0 : GetSortingOrder(this._index, this._size)) + this.orderOffset;
+            int baseOrderOffset = (this.fixedOrder ? 0 : GetSortingOrder(this._index, this.currentSize)) + this.orderOffset;
             int orderOffset = baseOrderOffset + 1;
 
             if (this.spriteRenderer != null) {

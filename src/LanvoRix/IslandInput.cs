@@ -616,6 +616,9 @@ namespace LanvoRix
                     RestrictCameraToBounds();
                 }
                 if (fingerIndex >= 0) {
+                    // One frame ahead: the next frame's touch check, which ends unseen fingers,
+                    // runs before this.
+                    fingers [fingerIndex].lastSeenFrameIndex = currentFrameIndex + 1;
                     fingers [fingerIndex].currentPosition = Input.mousePosition;
                     fingers [fingerIndex].currentPositionTime = Time.realtimeSinceStartup;
                     fingers [fingerIndex].distance = (fingers [fingerIndex].currentPosition - fingers [fingerIndex].startPosition).magnitude;
@@ -697,8 +700,9 @@ namespace LanvoRix
                                 }
                                 averageVelocity /= (b - a);
                                 // Velocity is in pixels per second, so dividing by dpi gives
-                                // inches per second. A flick only glides above 0.2 inch/s.
-                                if (averageVelocity.magnitude / island.dpi > 0.2f) {
+                                // inches per second. A flick only glides above 0.2 inch/s, and
+                                // only when it panned the camera, not a building.
+                                if (state == State.Panning && averageVelocity.magnitude / island.dpi > 0.2f) {
                                     cameraAnimation = CameraAnimation.Deceleration;
                                     cameraAnimationStart = Time.realtimeSinceStartup;
                                     // Negated because the camera moves opposite to the finger to
@@ -800,13 +804,16 @@ namespace LanvoRix
             while (i < fingerCount) {
                 if (fingers [i].phase == FingerPhase.Ended) {
                     // remove the finger from the array
+                    Vector2[] velocities = fingers [i].velocities;
                     for (int j = i; j < fingerCount - 1; j++) {
                         fingers [j] = fingers [j + 1];
                     }
                     // IndexOfFingerID scans the whole array, not just the first fingerCount
                     // entries. The slot vacated by the shift still holds a copy of the last
-                    // finger, so its id must be invalidated.
+                    // finger, so its id must be invalidated, and it takes the removed finger's
+                    // velocity buffer so that no two slots share one.
                     fingers [fingerCount - 1].id = InvalidFingerID;
+                    fingers [fingerCount - 1].velocities = velocities;
                     fingerCount--;
                 } else {
                     // store up previous state of finger

@@ -101,8 +101,8 @@ namespace LanvoRix
 		
 		public bool IsAppInstalled(string app)
 		{
-			// Package names are compared case-insensitively.
-			app = app.ToLowerInvariant();
+			// Package names are compared case-insensitively; the lookup takes the name as given.
+			string lowerApp = app.ToLowerInvariant();
 
 			bool result = false;
 			using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
@@ -119,7 +119,7 @@ namespace LanvoRix
 							string packageName = packageInfo.Get<string>("packageName").ToLowerInvariant();
 							packageInfo.Dispose();
 							
-							result = (packageName == app);
+							result = (packageName == lowerApp);
 						}
 						catch
 						{

@@ -179,6 +179,8 @@ namespace LanvoRix
                         _foregroundRenderer = CreateSpriteRendererAt(gridTile.index.u, gridTile.index.v);
                     _foregroundRenderer.sprite = foreground[_spriteIndex];
                 }
+                else if (_foregroundRenderer != null)
+                    _foregroundRenderer.sprite = null;
             }
             spriteRenderer.sprite = sprite;
         }

@@ -336,10 +336,10 @@ namespace LanvoRix
 
 			// Steps forward from midnight plus offset in whole intervals until the time is not in
 			// the past. For example, with an offset of 6h, an interval of 8h and a current time of
-			// 15:00, this gives 06:00, then 14:00, then 22:00. A zero or negative interval with a
-			// past start never ends this loop.
+			// 15:00, this gives 06:00, then 14:00, then 22:00. A zero or negative interval keeps
+			// the past start, so the timer is due at once.
 			DateTime firstFireTime = fireTime.Date.Add(offset);
-			while (firstFireTime.CompareTo(fireTime) < 0)
+			while (interval > TimeSpan.Zero && firstFireTime.CompareTo(fireTime) < 0)
 			{
 				firstFireTime = firstFireTime.Add(interval);
 			}
@@ -403,9 +403,9 @@ namespace LanvoRix
 				dirty = false;
 			}
 			
-			// The list is sorted, so the loop stops at the first timer that is not due. A timer
-			// cancelled inside the loop is removed from the list, which shifts later entries back
-			// by one, so the next timer is skipped until the next Update.
+			// The list is sorted, so the loop stops at the first timer that is not due. A one-shot
+			// timer is removed from the list once fired, which shifts later entries back by one, so
+			// the index steps back with it.
 			for (int i = 0; (i < timers.Count) && (timers[i].FireTime <= UnityEngine.Time.time); ++i)
 			{
 				GameTimer timer = timers[i];
@@ -429,6 +429,7 @@ namespace LanvoRix
 				else
 				{
 					timer.Cancel();
+					--i;
 				}
 			}
 		}
@@ -458,16 +459,18 @@ namespace LanvoRix
 				if (timer.Repeating)
 				{
 					// Unlike game timers, clock timers jump past every missed interval and fire
-					// only once. With a zero interval this loop never ends.
+					// only once. A zero or negative interval leaves the timer due, so it fires
+					// again at the next Update.
 					do
 					{
 						timer.FireTime += timer.Interval;
 					}
-					while (timer.FireTime.CompareTo(now) <= 0);
+					while (timer.Interval > TimeSpan.Zero && timer.FireTime.CompareTo(now) <= 0);
 				}
 				else
 				{
 					timer.Cancel();
+					--i;
 				}
 			}
 		}

@@ -28,8 +28,9 @@ namespace LanvoRix
 		{
 			while (!isDone.Invoke())
             {
-                // Yields the interval as a plain number each time the predicate is false.
-                yield return intervals;
+                // Yields the time one interval from now each time the predicate is false; the
+                // scheduler reads a number as the time to resume at.
+                yield return IXBERO.Scheduling.Timing.time + intervals;
             }
 		}
 		

@@ -1,6 +1,5 @@
 // The start: the Unity player's part. The island's commands: "tap U V" and "drag U V" go through
-// the game's own input as a finger would (touches, which IslandInput reads; its mouse path ends a
-// held button's finger on the frame after the press, so it only taps), and "show" lists the
+// the game's own input as a finger would (touches, which IslandInput reads), and "show" lists the
 // island's tiles.
 using System;
 using System.Collections.Generic;

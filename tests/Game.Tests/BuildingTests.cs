@@ -55,6 +55,10 @@ namespace Game.Tests
                 game.Run("drag 17 12");
                 game.Run("click FlipButton");
                 Assert.Contains("placing Hedge at (17,12) cells (17,11)-(17,12) size 1x2 mirrored not placed: can build here", game.Show());
+                UnityEngine.Vector3 view = Island.islandCamera.transform.position;
+                Flick(game, Island.grid.GetWorldPositionForGridPoint(new GridPoint(17.5f, 12.5f)), new UnityEngine.Vector2(-300f, 0f));
+                Assert.NotEqual(17, Island.Builder.CurrentTile.index.u);
+                Assert.Equal(view, Island.islandCamera.transform.position);
                 game.Run("click CancelButton");
                 string screen = game.Show();
                 Assert.DoesNotContain("Hedge", screen);
@@ -449,6 +453,7 @@ namespace Game.Tests
                 Enter(game);
                 Building hedge = Place(game, "Decoration", "Hedge", 17, 12, "FinishButton", true);
                 Assert.Equal(new GridSize(1, 2), hedge.tile.currentSize);
+                Assert.Equal(10 * (17 + 12 - 1) + 1, hedge.tile.spriteRenderer.sortingOrder);
                 Assert.Same(hedge.tile, Island.grid[17, 11].Tile);
                 Assert.Null(Island.grid[16, 12].Tile);
 
@@ -575,6 +580,19 @@ namespace Game.Tests
             object baseTime;
             timing["BaseTime"] = (timing.TryGetValue("BaseTime", out baseTime) ? Convert.ToInt64(baseTime) : 0L) + (long)(seconds * 1e7);
             game.Run("wait 0.1");
+        }
+
+        /// <summary>A finger pressed on the island point, moved off quickly and lifted without holding still.</summary>
+        private static void Flick(GameHost game, UnityEngine.Vector3 from, UnityEngine.Vector2 by)
+        {
+            UnityEngine.Vector2 press = Island.islandCamera.WorldToScreenPoint(from);
+            for (int i = 0; i <= 6; i++)
+            {
+                UnityEngine.TouchPhase phase = i == 0 ? UnityEngine.TouchPhase.Began : i < 6 ? UnityEngine.TouchPhase.Moved : UnityEngine.TouchPhase.Ended;
+                UnityEngine.Touch touch = new UnityEngine.Touch { position = press + by * (i / 6f), phase = phase };
+                UnityEngine.Input.Queue(new UnityEngine.Input.FrameInput { MousePosition = touch.position, Touches = new[] { touch } });
+            }
+            game.Session.Settle();
         }
 
         private static void AssertCells(GridTile tile, int[] taken, int[] free)

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using IXBERO.Core;
 using IXBERO.Storage;
 using LanvoRix;
 using UnityEngine;
@@ -24,6 +26,10 @@ namespace Game.Tests
 
                 Scroll(game, 0.5f);
                 Assert.Equal(size - 150f, camera.orthographicSize, 2);
+
+                MouseDrag(game, new Vector2(1100f, 600f), new Vector2(900f, 500f));
+                Assert.True(camera.transform.position.x > start.x && camera.transform.position.y > start.y);
+                start = camera.transform.position;
 
                 Drag(game, new Vector2(900f, 500f), new Vector2(1100f, 600f));
                 Assert.True(camera.transform.position.x < start.x && camera.transform.position.y < start.y);
@@ -224,12 +230,39 @@ namespace Game.Tests
 
                 Assert.Equal(2.5f, scared.position.u, 2);
                 Assert.Equal(5.5f, scared.position.v, 2);
+
+                // A tap beside the grid, off its first column, is on no cell.
+                CIGMovingUnit other = creatures[1];
+                other.SpawnAt(grid, new GridPoint(2.5f, 14.5f));
+                Vector2 beside = IsometricIsland.Current.islandCamera.WorldToScreenPoint(grid.GetWorldPositionForGridPoint(new GridPoint(-0.5f, 14.5f)));
+                Touches(TouchPhase.Began, beside);
+                Touches(TouchPhase.Ended, beside);
+                game.Run("wait 3");
+                Assert.Equal(2.5f, other.position.u, 2);
             }
         }
 
         #endregion
 
         #region Rules
+
+        [Fact]
+        public void AClockTimerWithAZeroIntervalIsDueAtOnceAndFiresAtEachFrame()
+        {
+            using (GameHost game = new GameHost())
+            {
+                int fired = 0;
+                // Midnight, the zero offset, has passed, and no step of the interval reaches now.
+                Task run = Task.Run(() =>
+                {
+                    SingletonMonobehaviour<TimerManager>.Instance.CreateClockTimer(DateTimeKind.Utc, TimeSpan.Zero, () => fired++);
+                    game.Run("wait 0.5");
+                });
+
+                Assert.True(run.Wait(TimeSpan.FromSeconds(20)));
+                Assert.True(fired > 1);
+            }
+        }
 
         [Fact]
         public void TheCameraStaysInsideTheIslandBoundsAndItsZoomLimits()
@@ -399,6 +432,17 @@ namespace Game.Tests
         private static void Scroll(GameHost game, float wheel)
         {
             Input.Queue(new Input.FrameInput { MousePosition = new Vector3(960f, 540f, 0f), Scroll = wheel });
+            game.Session.Settle();
+        }
+
+        /// <summary>The mouse's main button pressed, moved over a few frames, released.</summary>
+        private static void MouseDrag(GameHost game, Vector2 from, Vector2 to)
+        {
+            for (int i = 0; i <= 6; i++)
+            {
+                Input.Queue(new Input.FrameInput { MousePosition = Vector2.Lerp(from, to, i / 6f), MouseHeld = true });
+            }
+            Input.Queue(new Input.FrameInput { MousePosition = to });
             game.Session.Settle();
         }
 

@@ -243,6 +243,7 @@ namespace Game.Tests
                 config["multipliers"]["communityBuildingCostCashMultiplier"] = 1.5;
                 config["sale"] = new JsonObject { ["types"] = "cash,gold", ["durationHours"] = 1 };
             }))
+            using (ConsoleCapture console = new ConsoleCapture())
             using (GameHost game = new GameHost())
             {
                 GameSteps.EnterGame(game);
@@ -250,6 +251,7 @@ namespace Game.Tests
 
                 CIGWebService webService = CIGWebService.Instance;
                 Assert.Equal(100001L, webService.UserId);
+                Assert.Contains("trackEvent token lv2up7 userId=id:100001,userKey=" + webService.UserKey, console.Text);
                 Assert.Equal(webService.UserKey, Storage.Get(StorageLifecycle.Player).Root["userKey"]);
                 Assert.Equal("true", webService.Properties["rate_popup_enabled"]);
                 Assert.Equal(1.5m, webService.Multipliers.CommunityBuildingCostCashMultiplier);

@@ -63,9 +63,9 @@ namespace LanvoRix.Tracking
 		}
 
 		/// <summary>
-		/// Chains to the price constructor with a tiny nonzero price of 0.0000000001.
+		/// Chains to the price constructor with a negative price, which marks a plain event.
 		/// </summary>
-		public AdjustEvent(string eventKey, Dictionary<string, string> parameters) : this(0.0000000001M)
+		public AdjustEvent(string eventKey, Dictionary<string, string> parameters) : this(-1M)
 		{
 			EventKey = eventKey;
 			Parameters = parameters;
