@@ -178,7 +178,7 @@ public class CIGCommunityBuilding : CIGBuilding
 		}
 
 		var expansion = _expansions.reference.GetBlockForIndex(tile.index);
-		if (expansion == null || !expansion.Unlocked)
+		if (expansion != null && !expansion.Unlocked)
 		{
 			// The wording depends on whether the building still needs activating.
 			var head = Activated ? "steps_to_complete_to_be_able_to_upgrade_this_building" : "steps_to_complete_to_activate_this_building";

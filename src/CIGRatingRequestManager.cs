@@ -53,6 +53,7 @@ public class CIGRatingRequestManager : DefaultTwoStageRatingRequestManager
         if (!SingletonMonobehaviour<PopupManager>.IsAvailable)
         {
             Debug.LogError("[CIGRatingReuestManager] Failed to show popup: PopupManager was unavailable.");
+            return;
         }
 
         SingletonMonobehaviour<PopupManager>.Instance.RequestPopup(

@@ -127,7 +127,7 @@ public abstract class DefaultTwoStageRatingRequestManager : RatingRequestManager
     /// </summary>
     protected virtual void RequestRatingPopup(System.Action positiveCallback, System.Action negativeCallback)
     {
-        _messenger.Invoke(new RatingScreenEvent("WereSorryPleaseFeedback"));
+        _messenger.Invoke(new RatingScreenEvent("ThankYouPleaseRate"));
 
         ShowPopup(
             Localization.Key(ThanksKey),

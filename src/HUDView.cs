@@ -448,7 +448,7 @@ public class HUDView : GUIView
         this._watchVideoButton.SetActive(visible);
         if (visible && Singleton<VideoRewards2Manager>.Instance.IsAvailableOnPlatform && !Singleton<VideoRewards2Manager>.Instance.VideoWatchingUnlocked)
         {
-            _watchVideoUnlockGroup.SetActive(false);
+            _watchVideoUnlockGroup.SetActive(true);
             // One immediate update fills the label before the first repeating tick a second later.
             UpdateVideoUnlockTime();
 

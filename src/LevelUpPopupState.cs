@@ -51,6 +51,7 @@ public class LevelUpPopupState : PopupBaseState
     {
         // This searches every active Text in the scene, so any label containing "Continue"
         // matches, not only this popup's. Each match gets two clones of its parent button. The
+        // first clone drops the copied close action and only starts the reward video. The
         // second clone is kept in gameObject3, and ActivationEvent fires its click.
         Text[] textArr = FindObjectsOfType<Text>();
         for (int i = 0; i < textArr.Length; i++)
@@ -65,6 +66,7 @@ public class LevelUpPopupState : PopupBaseState
                 gameObject3 = GameObject.Instantiate(go1, go1.transform.parent);
                 gameObject3.transform.localPosition = new Vector3(1450, -355, 0);
                 go2.GetComponentInChildren<Text>().text = "三十倍奖励";
+                go2.GetComponent<Button>().onClick = new Button.ButtonClickedEvent();
                 go2.GetComponent<Button>().onClick.AddListener(WatchRewardVideo);
             }
         }

@@ -99,10 +99,10 @@ public class LevelUpPopupView : PopupBaseView
 
     // A reward row is shown only when that currency is present and positive.
     _cashRewardContainer.SetActive(currencies.Contains("Cash") && currencies.GetValue("Cash") > 0);
-    _cashRewardText.LocalizedString = Localization.Integer(currencies.GetValue("Cash") * 0.1m);
+    _cashRewardText.LocalizedString = Localization.Integer(currencies.GetValue("Cash"));
 
     _goldRewardContainer.SetActive(currencies.Contains("Gold") && currencies.GetValue("Gold") > 0);
-    _goldRewardText.LocalizedString = Localization.Integer(currencies.GetValue("Gold") * 0.1m);
+    _goldRewardText.LocalizedString = Localization.Integer(currencies.GetValue("Gold"));
 
     buildingCount = buildings.Count;
 

@@ -55,7 +55,10 @@ public class PopupBaseView : GUIView
 
   public void SkipAnimation()
   {
-    _tweener.Reset(true);
+    if (_tweener != null)
+    {
+      _tweener.Reset(true);
+    }
   }
 
   public void AnimateOut()

@@ -345,9 +345,10 @@ public class QuestItem : MonoBehaviour {
 
 		Material defaultMaterial = _claimRewardBanner.material; // 保存预制体原材料
 		Material transparentMaterialAsset = MaterialAssetCollection.Instance.GetAsset(CIGEnums.MaterialType.UITransparent);    // 获取透明材质 
-		// Undoes the 15-unit raise of the "Description" sibling made in CreateBtn; the two offsets
-		// must stay equal or the text drifts with each claim.
+		// Undoes the 15-unit raise of the "Description" sibling and the 10-unit drop of the claim
+		// button made in CreateBtn; the offsets must stay equal or they drift with each claim.
 		_claimRewardButton.transform.parent.Find("Description").localPosition -= new Vector3(0, 15, 0);
+		_claimRewardButton.transform.localPosition += new Vector3(0, 10, 0);
 		// 两个都使用透明材质
 		_claimRewardBanner.material = transparentMaterialAsset;
 		_claimRewardBannerText.material = transparentMaterialAsset;
@@ -418,6 +419,7 @@ public class QuestItem : MonoBehaviour {
 		Material defaultMaterial = _claimRewardBanner.material; // 保存预制体原材料
 		Material transparentMaterialAsset = MaterialAssetCollection.Instance.GetAsset(CIGEnums.MaterialType.UITransparent);    // 获取透明材质 
 		_claimRewardButton.transform.parent.Find("Description").localPosition -= new Vector3(0, 15, 0);
+		_claimRewardButton.transform.localPosition += new Vector3(0, 10, 0);
 		// 两个都使用透明材质
 		_claimRewardBanner.material = transparentMaterialAsset;
 		_claimRewardBannerText.material = transparentMaterialAsset;
@@ -482,11 +484,12 @@ public class QuestItem : MonoBehaviour {
 	/// </summary>
 	IEnumerator CreateBtn() {
 		yield return new WaitForEndOfFrame();
-		_claimRewardButton.transform.parent.Find("Description").localPosition += new Vector3(0, 15, 0);
-		_claimRewardButton.transform.localPosition -= new Vector3(0, 10, 0);
 		// The doubling button is a clone of the claim button, made only once per visible claim
-		// state and destroyed by the other looks and by the collect routines.
+		// state and destroyed by the other looks and by the collect routines. The description and
+		// the claim button are shifted with it, and the collect routines shift them back.
 		if (doubleClaimRewardButton == null) {
+			_claimRewardButton.transform.parent.Find("Description").localPosition += new Vector3(0, 15, 0);
+			_claimRewardButton.transform.localPosition -= new Vector3(0, 10, 0);
 			doubleClaimRewardButton = Instantiate(_claimRewardButton.gameObject, _claimRewardButton.transform.parent).gameObject;
 			doubleClaimRewardButton.transform.localPosition += new Vector3(0, 40, 0);
 			// The copied Button still carries the original's listeners, so it is removed and, a

@@ -142,6 +142,10 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
         
         SpinnerManager.Instance.PushSpinnerRequest(this);
         _loading = CIGIslandsManager.Instance.LoadIsland(_lastIslandLoaded);
+        if (!_loading)
+        {
+            SpinnerManager.Instance.PopSpinnerRequest(this);
+        }
         
         _hudStateInstance.View.Open();
     }
@@ -273,11 +277,16 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
         } 
         else 
         {
-            // The spinner pushed here is popped in HideWorldMap0 once the island is shown.
+            // The spinner pushed here is popped in HideWorldMap0 once the island is shown, or at
+            // once when the load does not start.
             SpinnerManager.Instance.PushSpinnerRequest(this);
             // _loading holds the result of LoadIsland, so a load that does not start leaves no
             // pending state.
             _loading = CIGIslandsManager.Instance.LoadIsland(island);
+            if (!_loading)
+            {
+                SpinnerManager.Instance.PopSpinnerRequest(this);
+            }
         }
     }
 

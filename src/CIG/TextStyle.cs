@@ -173,6 +173,7 @@ namespace CIG {
 		public void ApplyTo(Text text) {
 			if (text == null) {
 				Debug.LogError("Text component is null.");
+				return;
 			}
 
 			Color color;
@@ -215,6 +216,7 @@ namespace CIG {
 			// effect has no effect colour to set here.
 			if (effect == null) {
 				Debug.LogError("Shadow component is null.");
+				return;
 			}
 
 			Color color;

@@ -145,8 +145,7 @@ namespace Scenes
             LevelUpPopupView view = PopupParts.View<LevelUpPopupView>(context, "LevelUpPopup");
             LevelUpPopupState state = PopupParts.State<LevelUpPopupState>(context, view);
             GameObject window = PopupParts.Window(view);
-            // The 30x button also closes the popup; its close outlasts the 0.1 s the channel SDK
-            // waits before a video's reward, so the triple reward is set before Leave pays it.
+            // The window opens and closes in 0.3 s.
             SceneBuilder.SetField(window.GetComponent<Tweener>(), "_animationTime", 0.3f);
 
             LocalizedText congratulations = PopupParts.Label(window, "Congratulations");

@@ -210,10 +210,12 @@ namespace Game.Tests
                 game.Run("click LevelUpPopup/Window/ContinueButton(Clone)");
                 game.Run("wait 0.5");
                 game.Run("click LevelUpPopup/Window/CloseButton");
+                game.Run("wait 0.5");
                 // levels.txt: level 2 pays 100 cash, level 3 200.
                 Assert.Equal(cash + 3 * 100m, Balance("Cash"));
 
                 game.Run("click LevelUpPopup/Window/CloseButton");
+                game.Run("wait 0.5");
                 Assert.Equal(cash + 3 * 100m + 200m, Balance("Cash"));
             }
         }

@@ -94,6 +94,8 @@ namespace Game.Tests
                 string screen = game.Show();
                 Assert.Equal(2, state.Level);
                 Assert.Contains("text Canvas/LevelUpPopup/Window/Congratulations: Congratulations! You have reached level 2!", screen);
+                Assert.Contains("Rewards/CashReward/Amount: " + Reward(2, "Cash"), screen);
+                Assert.Contains("Rewards/GoldReward/Amount: " + Reward(2, "Gold"), screen);
                 foreach (string building in new[] { "House", "Shop", "Bakery", "Park", "Fountain" })
                 {
                     Assert.Contains("LevelUpBuilding:" + building + "/Name: " + building, screen);
@@ -109,6 +111,9 @@ namespace Game.Tests
                 game.Run("wait 1");
                 ClickLabelled(game, "三十倍奖励");
                 game.Run("wait 0.5");
+                Assert.Contains("popup LevelUpPopupState", game.Show());
+                Assert.Equal(2000m + Reward(2, "Cash"), state.Balance.GetValue("Cash"));
+                CloseLevelUp(game);
                 Assert.DoesNotContain("popup LevelUpPopupState", game.Show());
                 Assert.Equal(2000m + Reward(2, "Cash") + 3 * Reward(3, "Cash"), state.Balance.GetValue("Cash"));
                 Assert.Equal(20m + Reward(2, "Gold") + 3 * Reward(3, "Gold"), state.Balance.GetValue("Gold"));

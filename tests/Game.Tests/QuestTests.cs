@@ -101,6 +101,13 @@ namespace Game.Tests
             return game.Show();
         }
 
+        /// <summary>Where the quest row with this description has its description and claim button.</summary>
+        private static Vector3[] RowLayout(string description)
+        {
+            QuestItem row = UnityEngine.Object.FindObjectsOfType<QuestItem>().Single(item => item.transform.Find("Description").GetComponent<UnityEngine.UI.Text>().text == description);
+            return new[] { row.transform.Find("Description").localPosition, row.transform.Find("ClaimRewardButton").localPosition };
+        }
+
         [Fact]
         public void GoalTreeLoadsFromTheDataAndGoalsFollowTheStateAcrossARestart()
         {
@@ -143,6 +150,8 @@ namespace Game.Tests
                 Assert.Contains("ClaimRewardButton/Text: Collect", screen);
                 Assert.Contains("ClaimRewardButton(Clone)/Text: Collect x2", screen);
                 decimal cash = GameSteps.GameState.Balance.GetValue("Cash");
+                Stats.AddNumberOfExpansionsPurchased(1);
+                game.Run("wait 0.1");
 
                 game.Run("click ClaimRewardButton");
                 game.Run("wait 2.5");
@@ -154,6 +163,7 @@ namespace Game.Tests
                 screen = game.Show();
                 Assert.Contains("Description: Buy 5 expansions", screen);
                 Assert.DoesNotContain("ClaimRewardButton", screen);
+                Assert.Equal(RowLayout("Speed up 1 time"), RowLayout("Buy 5 expansions"));
             }
         }
 
