@@ -231,7 +231,7 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
             // building with its island.
             for(int i = 0, len = GameObjectManager.Instance.AdditionalPrefabs.Count; i < len; i++) {
                 
-                CIGUnlockBuilding unlockbuilding = additionalprefabs[i].GetComponent<CIGUnlockBuilding>();
+                CIGUnlockBuilding unlockbuilding = additionalprefabs[i] != null ? additionalprefabs[i].GetComponent<CIGUnlockBuilding>() : null;
                 if(unlockbuilding != null && unlockbuilding.island.IsAvailable() && unlockbuilding.unlocksIsland == island) {
                     islandnames.Add(unlockbuilding.island.GetDisplayName());
                     unlockbuildingnames.Add(unlockbuilding.LocalName);
