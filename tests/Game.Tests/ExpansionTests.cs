@@ -105,7 +105,7 @@ namespace Game.Tests
             using (ConsoleCapture console = new ConsoleCapture())
             {
                 Enter(game);
-
+                AwayFromTheClockTick();
                 Buy(game, 25, 15, "VideoButton");
 
                 Assert.Contains("给奖励:5", console.Text);
@@ -403,7 +403,7 @@ namespace Game.Tests
         /// The buy-sign chest collects itself at every whole 15 seconds of the clock: a test that
         /// must see the gold before that waits until a tick has just passed.
         /// </summary>
-        private static void AwayFromTheClockTick()
+        internal static void AwayFromTheClockTick()
         {
             while (DateTime.UtcNow.Second % 15 >= 8)
             {

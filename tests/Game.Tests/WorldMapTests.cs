@@ -71,7 +71,7 @@ namespace Game.Tests
                 game.Run("click GenericPopup/Window/CloseButton");
                 game.Run("click GoneGreenlandsButton");
                 game.Run("wait 1");
-
+                ExpansionTests.AwayFromTheClockTick();
                 game.Run("tap 25 15");
                 game.Run("click BuyWithGoldButton");
                 GameSteps.GameState.EarnCurrencies(GameSteps.Gold(50), null);
