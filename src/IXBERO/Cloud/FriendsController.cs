@@ -277,16 +277,16 @@ namespace IXBERO.Cloud {
             // yields nothing and the caller keeps the existing token.
             if (_accessToken.HasExpired) {
                 // and get a new one
-                var playernameAccessToken = _playernameController.RequestPlayerAccessToken(FriendResourceName);
-                yield return playernameAccessToken;
+                var accessTokenRequest = _playernameController.RequestPlayerAccessToken(FriendResourceName);
+                yield return accessTokenRequest;
                 // A token that comes back already expired is treated as a failure, and the
                 // playername error is mapped instead.
-                if (playernameAccessToken.Result != null && !playernameAccessToken.Result.HasExpired) {
-                    _accessToken = playernameAccessToken.Result;
+                if (accessTokenRequest.Result != null && !accessTokenRequest.Result.HasExpired) {
+                    _accessToken = accessTokenRequest.Result;
                 }
                 else {
                     // get error
-                    var playernameError = playernameAccessToken.Error.Value;
+                    var playernameError = accessTokenRequest.Error.Value;
 
                     // Only NoInternet and a lost refresh token keep their meaning. Every other
                     // playername error becomes GeneralError.

@@ -334,7 +334,7 @@ namespace IXBERO.Cloud
         public Leaderboard GetCountryLocal()
         {
             if (HasAccessToken && !InCountryTop)
-                return CollectAndCreateBoard(60, CountryBoardsCache, CountyLocalPages());
+                return CollectAndCreateBoard(60, CountryBoardsCache, CountryLocalPages());
 
             return new Leaderboard();
         }
@@ -759,13 +759,13 @@ namespace IXBERO.Cloud
             {
                 // Each TopPages call returns a new set, so the union calls below don't share state
                 // between the global and country lists.
-                var pageBoard = TopPages();
-                var countryBoard = TopPages();
-                pageBoard.UnionWith(GlobalLocalPages());
-                countryBoard.UnionWith(CountyLocalPages());
-                foreach (var page in pageBoard)
+                var globalPages = TopPages();
+                var countryPages = TopPages();
+                globalPages.UnionWith(GlobalLocalPages());
+                countryPages.UnionWith(CountryLocalPages());
+                foreach (var page in globalPages)
                     FetchLeaderboard(_boardName, page);
-                foreach (var page in countryBoard)
+                foreach (var page in countryPages)
                     FetchCountryLeaderboard(_boardName, page, _countryCode);
 
                 yield return new WaitForSeconds(_refreshCacheEvery);
@@ -778,14 +778,14 @@ namespace IXBERO.Cloud
         /// </summary>
         private IEnumerator CoUpdateLeaderboards()
         {
-            var pageBoard = TopPages();
-            var countryBoard = TopPages();
-            pageBoard.UnionWith(GlobalLocalPages());
-            countryBoard.UnionWith(CountyLocalPages());
+            var globalPages = TopPages();
+            var countryPages = TopPages();
+            globalPages.UnionWith(GlobalLocalPages());
+            countryPages.UnionWith(CountryLocalPages());
 
-            foreach (var page in pageBoard)
+            foreach (var page in globalPages)
                 yield return FetchLeaderboard(_boardName, page);
-            foreach (var page in countryBoard)
+            foreach (var page in countryPages)
                 yield return FetchCountryLeaderboard(_boardName, page, _countryCode);
         }
 
@@ -794,9 +794,9 @@ namespace IXBERO.Cloud
         /// </summary>
         private HashSet<int> TopPages()
         {
-            int lTop = LeaderboardTopPages;
+            int topPageCount = LeaderboardTopPages;
             var topPages = new HashSet<int>();
-            for (int i = 1; i <= lTop; i++)
+            for (int i = 1; i <= topPageCount; i++)
             {
                 topPages.Add(i);
             }
@@ -809,7 +809,7 @@ namespace IXBERO.Cloud
         /// list. Otherwise it returns the page before, the page itself and the page after, so the
         /// player has neighbours on both sides.
         /// </summary>
-        private HashSet<int> CountyLocalPages()
+        private HashSet<int> CountryLocalPages()
         {
             HashSet<int> pages = new HashSet<int>();
             if (CountryPage == -1 || InCountryTop)

@@ -106,13 +106,13 @@ namespace IXBERO.Cloud {
 			// The body carries the message's version for the server's concurrency check, the new
 			// data, and a fresh random hash, so two identical updates still produce different
 			// bodies.
-			var headerData = new Dictionary<string, object>() {
+			var jsonData = new Dictionary<string, object>() {
 				{"version", message.Version},
 				{"data", updatedData},
 				{"hash", randomChars()}
 			};
 
-			var apiCall = ApiRequest.Post(updateMessageUrl, headerData, _buildVersion, _quanoTroGameId);
+			var apiCall = ApiRequest.Post(updateMessageUrl, jsonData, _buildVersion, _quanoTroGameId);
 			yield return apiCall;
 			if (apiCall.Error != null) {
 				if (apiCall.Error.NoInternet) {
@@ -166,11 +166,11 @@ namespace IXBERO.Cloud {
 			var apiCall = ApiRequest.Get(url, _buildVersion, _quanoTroGameId);
 			yield return apiCall;
 			if (apiCall.Result != null) {
-				var c=false;
+				var success=false;
 				// Json.Decode reports success through the ref flag, so the flag is checked rather
 				// than the returned value.
-				var msg = Json.Decode(apiCall.Result.Data.ToString(),ref c);
-				if (c) {
+				var msg = Json.Decode(apiCall.Result.Data.ToString(),ref success);
+				if (success) {
 					var receivedMessage = ReceivedMessage.FromJson(msg);
 					if (receivedMessage != null) {
 						yield return new YieldResult<IReceivedMessage>(receivedMessage);
@@ -235,13 +235,13 @@ namespace IXBERO.Cloud {
 			var apiCall = ApiRequest.Get(inboxAddress, _buildVersion, _quanoTroGameId);
 			yield return apiCall;
 			if (apiCall.Result != null) {
-				var c=false;
+				var success=false;
 				// Same as for a single message: the ref flag, not the returned object, tells
 				// whether decoding succeeded.
-				var outer = Json.Decode(apiCall.Result.Data.ToString(),ref c);
+				var outer = Json.Decode(apiCall.Result.Data.ToString(),ref success);
 				// The response must decode to a JSON object holding a "playerMessages" key; any
 				// other shape is logged and reported as GeneralError.
-				if (c && outer is Dictionary<string, object>) {
+				if (success && outer is Dictionary<string, object>) {
 					var outerDictionary=(Dictionary<string, object>)outer;
 					if (outerDictionary.ContainsKey("playerMessages")) {
 						var inbox = MessagesFromJson(outerDictionary["playerMessages"]);

@@ -19,15 +19,15 @@ namespace IXBERO.Cloud {
             if (json.Type == JSONValueType.Object)
             {
                 var Obj = json.Obj;
-                var PlayerName = new PlayerNameData();
+                var playerData = new PlayerNameData();
                 // The account id is read from the "sauId" key.
-                PlayerName.AccountUuid = JSONParse.StringField(Obj, "sauId", string.Empty);
-                PlayerName.Playername = JSONParse.StringField(Obj, "username", string.Empty);
-                PlayerName.Email = JSONParse.StringField(Obj, "email", string.Empty);
-                PlayerName.AweberSubscription = JSONParse.BoolField(Obj, "aweberSubscription", false);
+                playerData.AccountUuid = JSONParse.StringField(Obj, "sauId", string.Empty);
+                playerData.Playername = JSONParse.StringField(Obj, "username", string.Empty);
+                playerData.Email = JSONParse.StringField(Obj, "email", string.Empty);
+                playerData.AweberSubscription = JSONParse.BoolField(Obj, "aweberSubscription", false);
                 // An absent "role" yields "player", while absent text fields yield empty strings.
-                PlayerName.Role = JSONParse.StringField(Obj, "role", "player");
-                return PlayerName;
+                playerData.Role = JSONParse.StringField(Obj, "role", "player");
+                return playerData;
             }
             return null;
         }

@@ -507,9 +507,9 @@ namespace IXBERO.Cloud {
 			if (IsInstallRegistered) {
 				Debug.LogWarning("This install is allready registered. Doing nothing!");
 			} else {
-				var request = string.Format (InstallsCall, _serverUrl);
+				var url = string.Format (InstallsCall, _serverUrl);
 				var postData = jsonInstall ();
-				var req = ApiRequest.Post (request, postData, _buildVersion.ToString(), _quanoTroGameId);
+				var req = ApiRequest.Post (url, postData, _buildVersion.ToString(), _quanoTroGameId);
 				yield return req;
 				if (req.Result != null) {
 					var dataObject = req.Result.Data;
@@ -522,7 +522,7 @@ namespace IXBERO.Cloud {
 						// it completes.
 						_registeringLock = null;
 					} else {
-						Debug.LogError (request + " returned " + dataObject.Type + " but was expecting " + JSONValueType.Object);
+						Debug.LogError (url + " returned " + dataObject.Type + " but was expecting " + JSONValueType.Object);
 						_registeringLock = null;
 						yield return new YieldError<PlayernameErrors?> (PlayernameErrors.GeneralError);
 					}
@@ -552,11 +552,11 @@ namespace IXBERO.Cloud {
 		}
 		
 		private IEnumerator CoLinkInstallToPlayerName(IAccessToken playerAccessToken, string installUuid, string installSecret){
-			var request = string.Format(LinkInstallCall,_serverUrl, installUuid, playerAccessToken.Token);
+			var url = string.Format(LinkInstallCall,_serverUrl, installUuid, playerAccessToken.Token);
 			var postData = new JSONObject();
 			postData.Add("install_secret", new JSONValue(installSecret));
 			var jsonPostData = new JSONValue(postData);
-			var req = ApiRequest.Post(request, jsonPostData, _buildVersion.ToString(), _quanoTroGameId);
+			var req = ApiRequest.Post(url, jsonPostData, _buildVersion.ToString(), _quanoTroGameId);
 			yield return req;
 			if(req.Result != null){
 				var dataObject = req.Result.Data;
@@ -594,9 +594,9 @@ namespace IXBERO.Cloud {
 		
 		
 		private IEnumerator CoCreatePlayerName(IAccessToken installAccessToken, string username, string password){
-			var request = string.Format(AccountsCall,_serverUrl, installAccessToken.Token);
+			var url = string.Format(AccountsCall,_serverUrl, installAccessToken.Token);
 			var postData = jsonPlayer(username, password, string.Empty, false);
-			var req = ApiRequest.Post(request, postData, _buildVersion.ToString(), _quanoTroGameId);
+			var req = ApiRequest.Post(url, postData, _buildVersion.ToString(), _quanoTroGameId);
 			yield return req;
 			if(req.Result != null){
 				var dataObject = req.Result.Data;

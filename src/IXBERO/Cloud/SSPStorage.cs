@@ -42,11 +42,11 @@ namespace IXBERO.Cloud
       {
         // Clears and refills the held dictionary in place rather than swapping the reference, so
         // outside holders of it stay current.
-        var src = this.Contents;
-        src.Clear();
+        var contents = this.Contents;
+        contents.Clear();
         foreach (var kvp in value)
         {
-          src.Add(kvp.Key, kvp.Value);
+          contents.Add(kvp.Key, kvp.Value);
         }
       }
     }

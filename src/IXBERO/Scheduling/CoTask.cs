@@ -19,7 +19,7 @@ namespace IXBERO.Scheduling {
         private TResult _result = default(TResult);
 
         private IEnumerator<IYieldStatement> _routine;
-        private ICoroutine _onComplete;
+        private ICoroutine _scheduledCoroutine;
 
         /// <summary>
         /// Nothing runs until Start is called. Before that Running is false, so Result and Error
@@ -79,8 +79,8 @@ namespace IXBERO.Scheduling {
             // Clearing the flag also ends InternalRoutine's loop at its next step, whatever the
             // scheduler's Stop does.
             _running = false;
-            if (_onComplete != null) {
-                _onComplete.Stop();
+            if (_scheduledCoroutine != null) {
+                _scheduledCoroutine.Stop();
             }
         }
 
@@ -88,7 +88,7 @@ namespace IXBERO.Scheduling {
             // This must be set before scheduling, because InternalRoutine's loop exits at once
             // while _running is false.
             _running = true;
-            _onComplete = scheduler.StartCoroutine(_routine);
+            _scheduledCoroutine = scheduler.StartCoroutine(_routine);
         }
 
         public void Pause() {
@@ -102,16 +102,16 @@ namespace IXBERO.Scheduling {
         }
 
         public object UnityYieldable() {
-            // Valid only after Start, because _onComplete is null until then.
-            return _onComplete.UnityYieldable();
+            // Valid only after Start, because _scheduledCoroutine is null until then.
+            return _scheduledCoroutine.UnityYieldable();
         }
 
         public object UnityYieldable(MonoBehaviour runner) {
-            return _onComplete.UnityYieldable(runner);
+            return _scheduledCoroutine.UnityYieldable(runner);
         }
 
         public object IXBEROYieldable() {
-            return _onComplete.IXBEROYieldable();
+            return _scheduledCoroutine.IXBEROYieldable();
         }
 
         [System.Diagnostics.DebuggerHidden]
@@ -161,7 +161,7 @@ namespace IXBERO.Scheduling {
         private TError _error = default(TError);
 
         private IEnumerator<IYieldStatement> _routine;
-        private ICoroutine _onComplete;
+        private ICoroutine _scheduledCoroutine;
 
         public CoTask(IEnumerator<IYieldStatement> coroutine) {
             _routine = InternalRoutine(coroutine);
@@ -201,14 +201,14 @@ namespace IXBERO.Scheduling {
 
         public void Stop() {
             _running = false;
-            if (_onComplete != null) {
-                _onComplete.Stop();
+            if (_scheduledCoroutine != null) {
+                _scheduledCoroutine.Stop();
             }
         }
 
         public void Start(IScheduler scheduler) {
             _running = true;
-            _onComplete = scheduler.StartCoroutine(_routine);
+            _scheduledCoroutine = scheduler.StartCoroutine(_routine);
         }
 
         public void Pause() {
@@ -220,15 +220,15 @@ namespace IXBERO.Scheduling {
         }
         
         public object UnityYieldable() {
-            return _onComplete.UnityYieldable();
+            return _scheduledCoroutine.UnityYieldable();
         }
 
         public object UnityYieldable(MonoBehaviour runner) {
-            return _onComplete.UnityYieldable(runner);
+            return _scheduledCoroutine.UnityYieldable(runner);
         }
 
         public object IXBEROYieldable() {
-            return _onComplete.IXBEROYieldable();
+            return _scheduledCoroutine.IXBEROYieldable();
         }
 
         [System.Diagnostics.DebuggerHidden]
