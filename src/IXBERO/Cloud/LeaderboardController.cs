@@ -415,8 +415,7 @@ namespace IXBERO.Cloud
 
             if (request.Result != null)
             {
-                var data = request.Result.Data;
-                Debug.LogWarning("TODO: save votes left: " + data);
+                Debug.LogWarning("TODO: save votes left: " + request.Result.Data);
             }
             else
             {
@@ -524,8 +523,7 @@ namespace IXBERO.Cloud
 
             if (request.Result != null)
             {
-                var json = request.Result.Data;
-                var records = parseRecords(json);
+                var records = parseRecords(request.Result.Data);
 
                 if (records.Count > 0)
                 {
@@ -576,8 +574,7 @@ namespace IXBERO.Cloud
 
             if (request.Result != null)
             {
-                var json = request.Result.Data;
-                var records = parseRecords(json);
+                var records = parseRecords(request.Result.Data);
 
                 if (records.Count > 0)
                 {
@@ -655,10 +652,9 @@ namespace IXBERO.Cloud
 
             if (request.Result != null)
             {
-                var data = request.Result.Data;
                 // The server's reply fills in the page and rank values that decide which local
                 // pages are fetched and whether the player is in the top list.
-                ScoreRecord rec = ScoreRecord.fromJson(data);
+                ScoreRecord rec = ScoreRecord.fromJson(request.Result.Data);
                 Page = rec.RankPage;
                 CountryPage = rec.CountryRankPage;
                 GlobalRank = rec.Rank;
@@ -741,8 +737,7 @@ namespace IXBERO.Cloud
             List<ScoreRecord> records = new List<ScoreRecord>();
             foreach (JSONValue val in array)
             {
-                var rec = ScoreRecord.fromJson(val);
-                records.Add(rec);
+                records.Add(ScoreRecord.fromJson(val));
             }
 
             return records;

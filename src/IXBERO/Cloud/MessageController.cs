@@ -77,8 +77,7 @@ namespace IXBERO.Cloud {
 				else {
 					// A null Result is taken to mean Error holds a value, which .Value reads
 					// directly.
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					// Only NoInternet and LostValidRefreshToken get their own codes; every other
 					// renewal error becomes GeneralError.
 					case PlayernameErrors.NoInternet:
@@ -146,8 +145,7 @@ namespace IXBERO.Cloud {
 					_playerAccessToken = acReq.Result;
 				}
 				else {
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					case PlayernameErrors.NoInternet:
 						yield return new YieldError<MessageErrors?>(MessageErrors.NoInternet);
 						break;
@@ -208,8 +206,7 @@ namespace IXBERO.Cloud {
 					_playerAccessToken = acReq.Result;
 				}
 				else {
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					case PlayernameErrors.NoInternet:
 						yield return new YieldError<MessageErrors?>(MessageErrors.NoInternet);
 						break;
@@ -290,8 +287,7 @@ namespace IXBERO.Cloud {
 					_playerAccessToken = acReq.Result;
 				}
 				else {
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					case PlayernameErrors.NoInternet:
 						yield return new YieldError<MessageErrors?>(MessageErrors.NoInternet);
 						break;
@@ -337,8 +333,7 @@ namespace IXBERO.Cloud {
 					_playerAccessToken = acReq.Result;
 				}
 				else {
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					case PlayernameErrors.NoInternet:
 						yield return new YieldError<MessageErrors?>(MessageErrors.NoInternet);
 						break;

@@ -555,8 +555,7 @@ namespace IXBERO.Cloud {
 			var url = string.Format(LinkInstallCall,_serverUrl, installUuid, playerAccessToken.Token);
 			var postData = new JSONObject();
 			postData.Add("install_secret", new JSONValue(installSecret));
-			var jsonPostData = new JSONValue(postData);
-			var req = ApiRequest.Post(url, jsonPostData, _buildVersion.ToString(), _quanoTroGameId);
+			var req = ApiRequest.Post(url, new JSONValue(postData), _buildVersion.ToString(), _quanoTroGameId);
 			yield return req;
 			if(req.Result != null){
 				var dataObject = req.Result.Data;

@@ -89,10 +89,9 @@ namespace IXBERO.Cloud
         yield return sendStorageRequest;
         if (sendStorageRequest.Error.HasValue)
         {
-          var err = sendStorageRequest.Error.Value;
           // On a concurrency clash the server copy wins: local values are replaced, then the error
           // is still reported.
-          if (err == MessageErrors.ConcurrencyError)
+          if (sendStorageRequest.Error.Value == MessageErrors.ConcurrencyError)
           {
             // make sure any changes server side are kept
             var getMessageRequest = this._messageController.GetMessage(firstMessage);

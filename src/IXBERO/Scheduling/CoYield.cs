@@ -44,8 +44,7 @@ namespace IXBERO.Scheduling {
         }
 
         public static IYieldStatement On(float waitSeconds) {
-            var unityYieldable = new WaitForSeconds(waitSeconds);
-            return new CoYield(YieldType.UnityYield, unityYieldable);
+            return new CoYield(YieldType.UnityYield, new WaitForSeconds(waitSeconds));
         }
 
         public static IYieldStatement On(YieldInstruction unityYield) {

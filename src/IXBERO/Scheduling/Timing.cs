@@ -117,7 +117,7 @@ namespace IXBERO.Scheduling
 		{
 			// Rebases the clock at the current game time before changing the scale, so game time
 			// stays continuous and earlier real time is not re-scaled.
-			BaseTime = (long)(GameTime * 10000000);
+			BaseTime = (long)(GameTime * TimeSpan.TicksPerSecond);
 			StartTicks = DateTime.UtcNow.Ticks;
 			Scale = scale;
 		}
@@ -129,7 +129,7 @@ namespace IXBERO.Scheduling
 
 		DateTime ToUtc_internal (double seconds)
 		{
-			var ticks = (long)((seconds * 10000000 - BaseTime) / GameScale + StartTicks);
+			var ticks = (long)((seconds * TimeSpan.TicksPerSecond - BaseTime) / GameScale + StartTicks);
 
 			return new DateTime (ticks);
 		}
