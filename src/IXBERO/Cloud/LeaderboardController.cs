@@ -334,7 +334,7 @@ namespace IXBERO.Cloud
         public Leaderboard GetCountryLocal()
         {
             if (HasAccessToken && !InCountryTop)
-                return CollectAndCreateBoard(60, CountryBoardsCache, CountyLocalPages());
+                return CollectAndCreateBoard(60, CountryBoardsCache, CountryLocalPages());
 
             return new Leaderboard();
         }
@@ -415,8 +415,7 @@ namespace IXBERO.Cloud
 
             if (request.Result != null)
             {
-                var data = request.Result.Data;
-                Debug.LogWarning("TODO: save votes left: " + data);
+                Debug.LogWarning("TODO: save votes left: " + request.Result.Data);
             }
             else
             {
@@ -524,8 +523,7 @@ namespace IXBERO.Cloud
 
             if (request.Result != null)
             {
-                var json = request.Result.Data;
-                var records = parseRecords(json);
+                var records = parseRecords(request.Result.Data);
 
                 if (records.Count > 0)
                 {
@@ -576,8 +574,7 @@ namespace IXBERO.Cloud
 
             if (request.Result != null)
             {
-                var json = request.Result.Data;
-                var records = parseRecords(json);
+                var records = parseRecords(request.Result.Data);
 
                 if (records.Count > 0)
                 {
@@ -655,10 +652,9 @@ namespace IXBERO.Cloud
 
             if (request.Result != null)
             {
-                var data = request.Result.Data;
                 // The server's reply fills in the page and rank values that decide which local
                 // pages are fetched and whether the player is in the top list.
-                ScoreRecord rec = ScoreRecord.fromJson(data);
+                ScoreRecord rec = ScoreRecord.fromJson(request.Result.Data);
                 Page = rec.RankPage;
                 CountryPage = rec.CountryRankPage;
                 GlobalRank = rec.Rank;
@@ -741,8 +737,7 @@ namespace IXBERO.Cloud
             List<ScoreRecord> records = new List<ScoreRecord>();
             foreach (JSONValue val in array)
             {
-                var rec = ScoreRecord.fromJson(val);
-                records.Add(rec);
+                records.Add(ScoreRecord.fromJson(val));
             }
 
             return records;
@@ -759,13 +754,13 @@ namespace IXBERO.Cloud
             {
                 // Each TopPages call returns a new set, so the union calls below don't share state
                 // between the global and country lists.
-                var pageBoard = TopPages();
-                var countryBoard = TopPages();
-                pageBoard.UnionWith(GlobalLocalPages());
-                countryBoard.UnionWith(CountyLocalPages());
-                foreach (var page in pageBoard)
+                var globalPages = TopPages();
+                var countryPages = TopPages();
+                globalPages.UnionWith(GlobalLocalPages());
+                countryPages.UnionWith(CountryLocalPages());
+                foreach (var page in globalPages)
                     FetchLeaderboard(_boardName, page);
-                foreach (var page in countryBoard)
+                foreach (var page in countryPages)
                     FetchCountryLeaderboard(_boardName, page, _countryCode);
 
                 yield return new WaitForSeconds(_refreshCacheEvery);
@@ -778,14 +773,14 @@ namespace IXBERO.Cloud
         /// </summary>
         private IEnumerator CoUpdateLeaderboards()
         {
-            var pageBoard = TopPages();
-            var countryBoard = TopPages();
-            pageBoard.UnionWith(GlobalLocalPages());
-            countryBoard.UnionWith(CountyLocalPages());
+            var globalPages = TopPages();
+            var countryPages = TopPages();
+            globalPages.UnionWith(GlobalLocalPages());
+            countryPages.UnionWith(CountryLocalPages());
 
-            foreach (var page in pageBoard)
+            foreach (var page in globalPages)
                 yield return FetchLeaderboard(_boardName, page);
-            foreach (var page in countryBoard)
+            foreach (var page in countryPages)
                 yield return FetchCountryLeaderboard(_boardName, page, _countryCode);
         }
 
@@ -794,9 +789,9 @@ namespace IXBERO.Cloud
         /// </summary>
         private HashSet<int> TopPages()
         {
-            int lTop = LeaderboardTopPages;
+            int topPageCount = LeaderboardTopPages;
             var topPages = new HashSet<int>();
-            for (int i = 1; i <= lTop; i++)
+            for (int i = 1; i <= topPageCount; i++)
             {
                 topPages.Add(i);
             }
@@ -809,7 +804,7 @@ namespace IXBERO.Cloud
         /// list. Otherwise it returns the page before, the page itself and the page after, so the
         /// player has neighbours on both sides.
         /// </summary>
-        private HashSet<int> CountyLocalPages()
+        private HashSet<int> CountryLocalPages()
         {
             HashSet<int> pages = new HashSet<int>();
             if (CountryPage == -1 || InCountryTop)

@@ -77,8 +77,7 @@ namespace IXBERO.Cloud {
 				else {
 					// A null Result is taken to mean Error holds a value, which .Value reads
 					// directly.
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					// Only NoInternet and LostValidRefreshToken get their own codes; every other
 					// renewal error becomes GeneralError.
 					case PlayernameErrors.NoInternet:
@@ -106,13 +105,13 @@ namespace IXBERO.Cloud {
 			// The body carries the message's version for the server's concurrency check, the new
 			// data, and a fresh random hash, so two identical updates still produce different
 			// bodies.
-			var headerData = new Dictionary<string, object>() {
+			var jsonData = new Dictionary<string, object>() {
 				{"version", message.Version},
 				{"data", updatedData},
 				{"hash", randomChars()}
 			};
 
-			var apiCall = ApiRequest.Post(updateMessageUrl, headerData, _buildVersion, _quanoTroGameId);
+			var apiCall = ApiRequest.Post(updateMessageUrl, jsonData, _buildVersion, _quanoTroGameId);
 			yield return apiCall;
 			if (apiCall.Error != null) {
 				if (apiCall.Error.NoInternet) {
@@ -146,8 +145,7 @@ namespace IXBERO.Cloud {
 					_playerAccessToken = acReq.Result;
 				}
 				else {
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					case PlayernameErrors.NoInternet:
 						yield return new YieldError<MessageErrors?>(MessageErrors.NoInternet);
 						break;
@@ -166,11 +164,11 @@ namespace IXBERO.Cloud {
 			var apiCall = ApiRequest.Get(url, _buildVersion, _quanoTroGameId);
 			yield return apiCall;
 			if (apiCall.Result != null) {
-				var c=false;
+				var success=false;
 				// Json.Decode reports success through the ref flag, so the flag is checked rather
 				// than the returned value.
-				var msg = Json.Decode(apiCall.Result.Data.ToString(),ref c);
-				if (c) {
+				var msg = Json.Decode(apiCall.Result.Data.ToString(),ref success);
+				if (success) {
 					var receivedMessage = ReceivedMessage.FromJson(msg);
 					if (receivedMessage != null) {
 						yield return new YieldResult<IReceivedMessage>(receivedMessage);
@@ -208,8 +206,7 @@ namespace IXBERO.Cloud {
 					_playerAccessToken = acReq.Result;
 				}
 				else {
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					case PlayernameErrors.NoInternet:
 						yield return new YieldError<MessageErrors?>(MessageErrors.NoInternet);
 						break;
@@ -235,13 +232,13 @@ namespace IXBERO.Cloud {
 			var apiCall = ApiRequest.Get(inboxAddress, _buildVersion, _quanoTroGameId);
 			yield return apiCall;
 			if (apiCall.Result != null) {
-				var c=false;
+				var success=false;
 				// Same as for a single message: the ref flag, not the returned object, tells
 				// whether decoding succeeded.
-				var outer = Json.Decode(apiCall.Result.Data.ToString(),ref c);
+				var outer = Json.Decode(apiCall.Result.Data.ToString(),ref success);
 				// The response must decode to a JSON object holding a "playerMessages" key; any
 				// other shape is logged and reported as GeneralError.
-				if (c && outer is Dictionary<string, object>) {
+				if (success && outer is Dictionary<string, object>) {
 					var outerDictionary=(Dictionary<string, object>)outer;
 					if (outerDictionary.ContainsKey("playerMessages")) {
 						var inbox = MessagesFromJson(outerDictionary["playerMessages"]);
@@ -290,8 +287,7 @@ namespace IXBERO.Cloud {
 					_playerAccessToken = acReq.Result;
 				}
 				else {
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					case PlayernameErrors.NoInternet:
 						yield return new YieldError<MessageErrors?>(MessageErrors.NoInternet);
 						break;
@@ -337,8 +333,7 @@ namespace IXBERO.Cloud {
 					_playerAccessToken = acReq.Result;
 				}
 				else {
-					var err = acReq.Error.Value;
-					switch (err) {
+					switch (acReq.Error.Value) {
 					case PlayernameErrors.NoInternet:
 						yield return new YieldError<MessageErrors?>(MessageErrors.NoInternet);
 						break;

@@ -42,11 +42,11 @@ namespace IXBERO.Cloud
       {
         // Clears and refills the held dictionary in place rather than swapping the reference, so
         // outside holders of it stay current.
-        var src = this.Contents;
-        src.Clear();
+        var contents = this.Contents;
+        contents.Clear();
         foreach (var kvp in value)
         {
-          src.Add(kvp.Key, kvp.Value);
+          contents.Add(kvp.Key, kvp.Value);
         }
       }
     }
@@ -89,10 +89,9 @@ namespace IXBERO.Cloud
         yield return sendStorageRequest;
         if (sendStorageRequest.Error.HasValue)
         {
-          var err = sendStorageRequest.Error.Value;
           // On a concurrency clash the server copy wins: local values are replaced, then the error
           // is still reported.
-          if (err == MessageErrors.ConcurrencyError)
+          if (sendStorageRequest.Error.Value == MessageErrors.ConcurrencyError)
           {
             // make sure any changes server side are kept
             var getMessageRequest = this._messageController.GetMessage(firstMessage);
