@@ -51,8 +51,8 @@ namespace LanvoRix
             public int lastSeenFrameIndex;
         }
 
-        int panningFingerID = -1;
-        int pinchingFingerID = -1;
+        int panningFingerID = InvalidFingerID;
+        int pinchingFingerID = InvalidFingerID;
 
         Vector2 buildingPanningOffset;
 
@@ -124,10 +124,10 @@ namespace LanvoRix
         protected void HandleIslandLoadedEvent(GameObject loadedIsland)
         {
             island = loadedIsland.GetComponent<IsometricIsland>();
-            UpdateMinMaxPerInch();
+            UpdateMinMaxOrthographicSize();
             
-            // Deferred by one frame. It relies on the bounds computed in UpdateMinMaxPerInch,
-            // which run first.
+            // Deferred by one frame. It relies on the bounds computed in
+            // UpdateMinMaxOrthographicSize, which run first.
             IXBERO.Scheduling.Scheduler.Instance.ExecuteNextFrame(this.SetInitialCameraBounds);
         }
         #endregion
@@ -148,8 +148,8 @@ namespace LanvoRix
                 // The curve is keyed on absolute real time, from cameraAnimationStart to start
                 // plus duration. ClampForever makes it return 1 from then on, so reaching 1 ends
                 // the animation.
-                float cameraAnimationTime = cameraAnimationCurve.Evaluate(Time.realtimeSinceStartup);
-                if (cameraAnimationTime >= 1.0f) {
+                float cameraAnimationProgress = cameraAnimationCurve.Evaluate(Time.realtimeSinceStartup);
+                if (cameraAnimationProgress >= 1.0f) {
                     // time over
                     newPosition.x = cameraAnimationDestination.x;
                     newPosition.y = cameraAnimationDestination.y;
@@ -158,8 +158,8 @@ namespace LanvoRix
                     FPSLimiter.Instance.PopUnlimitedFPSRequest(this);
                 } else {
                     // interpolate
-                    newPosition.x = cameraAnimationSource.x + (cameraAnimationDestination.x - cameraAnimationSource.x) * cameraAnimationTime;
-                    newPosition.y = cameraAnimationSource.y + (cameraAnimationDestination.y - cameraAnimationSource.y) * cameraAnimationTime;
+                    newPosition.x = cameraAnimationSource.x + (cameraAnimationDestination.x - cameraAnimationSource.x) * cameraAnimationProgress;
+                    newPosition.y = cameraAnimationSource.y + (cameraAnimationDestination.y - cameraAnimationSource.y) * cameraAnimationProgress;
                 }
                 camera.transform.position = newPosition;
             }
@@ -655,13 +655,12 @@ namespace LanvoRix
                             GameObject hitGameObject = GetClosestGameObjectAt(camera.ScreenToWorldPoint(fingers[i].startPosition));
                             if (hitGameObject != null) {
                                 GridTile tile = hitGameObject.GetComponent<GridTile>();
-                                GridTile gameObjectTile = tile;
-                                if (tile != null && gameObjectTile == island.Builder.CurrentTile) {
+                                if (tile != null && tile == island.Builder.CurrentTile) {
                                     state = State.BuildingPanning;
                                     // Offset from the grab point to the tile's anchor, which is
                                     // the element origin plus half an element height. The building
                                     // then keeps the same point under the finger while dragged.
-                                    buildingPanningOffset = (Vector2)camera.ScreenToWorldPoint(fingers[i].startPosition) - ((Vector2)gameObjectTile.grid.transform.position + gameObjectTile.element.Origin + new Vector2(0f, island.grid.elementSize.y * 0.5f));
+                                    buildingPanningOffset = (Vector2)camera.ScreenToWorldPoint(fingers[i].startPosition) - ((Vector2)tile.grid.transform.position + tile.element.Origin + new Vector2(0f, island.grid.elementSize.y * 0.5f));
                                 }
                             }
                         }
@@ -686,9 +685,9 @@ namespace LanvoRix
                         if (fingers [i].id == panningFingerID) {
                             if (fingers [i].velocityCount > 0) {
                                 Vector2 averageVelocity = Vector2.zero;
-                                int a = 0;
-                                int b = fingers [i].velocityCount;
-                                for (int n = a; n < b; ++n) {
+                                int firstSample = 0;
+                                int sampleCount = fingers [i].velocityCount;
+                                for (int n = firstSample; n < sampleCount; ++n) {
                                     // Walks backwards from the newest sample and wraps below zero.
                                     // With velocityIndex 1 and count 5, it reads slots 1, 0, 4, 3,
                                     // 2.
@@ -698,7 +697,7 @@ namespace LanvoRix
                                     }
                                     averageVelocity += fingers [i].velocities [index];
                                 }
-                                averageVelocity /= (b - a);
+                                averageVelocity /= (sampleCount - firstSample);
                                 // Velocity is in pixels per second, so dividing by dpi gives
                                 // inches per second. A flick only glides above 0.2 inch/s, and
                                 // only when it panned the camera, not a building.
@@ -837,30 +836,25 @@ namespace LanvoRix
         #endregion
 
         #region Camera-Restructure-Methods
-        void UpdateMinMaxPerInch()
+        void UpdateMinMaxOrthographicSize()
         {
-            const float minOrthographicSize = IslandInput.MinOrthographicSize;
-            const float maxOrthographicSize = IslandInput.MaxOrthographicSize;
-
-
-
             // Picks the largest orthographic size whose view still fits inside the island. If the
             // island is relatively wider than the screen, its height limits the size. Otherwise
             // its width divided by the camera aspect does. The result is also capped at
             // MaxOrthographicSize.
-            float screenRatio = island.islandBounds.extents.x / island.islandBounds.extents.y;
+            float islandRatio = island.islandBounds.extents.x / island.islandBounds.extents.y;
             float cameraRatio = island.islandCamera.pixelRect.width / island.islandCamera.pixelRect.height;
             float maxHeight;
-            if (screenRatio > cameraRatio) {
+            if (islandRatio > cameraRatio) {
                 maxHeight = island.islandBounds.extents.y;
             } else {
                 maxHeight = island.islandBounds.extents.x / cameraRatio;
             }
-            _maxOrthographicSize = Mathf.Min(maxHeight, maxOrthographicSize);
+            _maxOrthographicSize = Mathf.Min(maxHeight, MaxOrthographicSize);
 
             float minOrthographicSizeFactor = (Singleton<MultiplatformManager>.Instance.NativeBindings.DeviceFormFactor == DeviceFormFactor.Phone) ? MinOrthographicSizeFactorPhone : MinOrthographicSizeFactorTablet;
             // Phones get a factor of 0.6, allowing zoom in to size 240. Tablets keep 400.
-            _minOrthographicSize = minOrthographicSize * minOrthographicSizeFactor;
+            _minOrthographicSize = MinOrthographicSize * minOrthographicSizeFactor;
         }
         #endregion
 

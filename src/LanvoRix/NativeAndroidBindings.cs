@@ -26,7 +26,7 @@ namespace LanvoRix
 				{
 					using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 					{
-						using (AndroidJavaClass unityPlayer = new AndroidJavaClass("android.util.DisplayMetrics"))
+						using (AndroidJavaClass displayMetricsClass = new AndroidJavaClass("android.util.DisplayMetrics"))
 						{
 							using (AndroidJavaObject metrics = new AndroidJavaObject("android.util.DisplayMetrics"))
 							{
@@ -57,12 +57,12 @@ namespace LanvoRix
 				// Converts pixels to density-independent inches at 160 dp per inch. The two locals
 				// hold squared values. For example, density 3 on 1080x1920 gives 2.25 and 4.0
 				// inches, a diagonal of about 4.59, so the result is Phone.
-				float unityScreenInches = 160 * Density;
-				float screenHorizontalInches = Mathf.Pow(Screen.width / unityScreenInches, 2);
-				float screenVerticalInches = Mathf.Pow(Screen.height / unityScreenInches, 2);
+				float pixelsPerInch = 160 * Density;
+				float horizontalInchesSquared = Mathf.Pow(Screen.width / pixelsPerInch, 2);
+				float verticalInchesSquared = Mathf.Pow(Screen.height / pixelsPerInch, 2);
 
 				// Note, we're not doing *Physical* inches (as in measuring the device display itself), but this is all relative.
-				if (Mathf.Sqrt(screenHorizontalInches + screenVerticalInches) < 6.0f)
+				if (Mathf.Sqrt(horizontalInchesSquared + verticalInchesSquared) < 6.0f)
 				{
 					return DeviceFormFactor.Phone;
 				}
@@ -143,9 +143,9 @@ namespace LanvoRix
 		/// </summary>
 		public string FormatCurrency(decimal amount, string currencySymbol)
 		{
-			using (AndroidJavaClass java = new AndroidJavaClass("java.util.Currency"))
+			using (AndroidJavaClass currencyClass = new AndroidJavaClass("java.util.Currency"))
 			{
-				AndroidJavaObject currency = java.CallStatic<AndroidJavaObject>("getInstance", currencySymbol);
+				AndroidJavaObject currency = currencyClass.CallStatic<AndroidJavaObject>("getInstance", currencySymbol);
 				
 				string result = currency.Call<string>("getSymbol");
 				result = result + amount;
@@ -193,15 +193,14 @@ namespace LanvoRix
 		{
 			if (preferredLanguages.Length == 0)
 			{
-				using (AndroidJavaClass java = new AndroidJavaClass("java.util.Locale"))
+				using (AndroidJavaClass localeClass = new AndroidJavaClass("java.util.Locale"))
 				{
-					AndroidJavaObject locale = java.CallStatic<AndroidJavaObject>("getDefault");
+					AndroidJavaObject locale = localeClass.CallStatic<AndroidJavaObject>("getDefault");
 	                string language = locale.Call<string>("getLanguage");
 					string country = locale.Call<string>("getCountry");
 	                if (!string.IsNullOrEmpty(language) && !string.IsNullOrEmpty(country))
 	                {
-						string result = language + "-" + country;
-	                    preferredLanguages = new string[] { result };
+	                    preferredLanguages = new string[] { language + "-" + country };
 	                }
 	                else
 	                {
@@ -223,9 +222,9 @@ namespace LanvoRix
 				// An empty country is not cached, so it is queried again on every access.
 				if (String.IsNullOrEmpty(countryCode))
 				{
-					using (AndroidJavaClass java = new AndroidJavaClass("java.util.Locale"))
+					using (AndroidJavaClass localeClass = new AndroidJavaClass("java.util.Locale"))
 					{
-						AndroidJavaObject locale = java.CallStatic<AndroidJavaObject>("getDefault");
+						AndroidJavaObject locale = localeClass.CallStatic<AndroidJavaObject>("getDefault");
 						countryCode = locale.Call<string>("getCountry");
 						
 						locale.Dispose();

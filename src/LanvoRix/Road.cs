@@ -194,8 +194,8 @@ namespace LanvoRix
 
             // Indices 2, 8 and 10 are connections east, west or both, which is the east-west
             // orientation.
-            bool flag = (_spriteIndex == 2 || _spriteIndex == 8 || _spriteIndex == 10);
-            bool flag2 = (dir == Vehicle.Direction.East || dir == Vehicle.Direction.West);
+            bool runsEastWest = (_spriteIndex == 2 || _spriteIndex == 8 || _spriteIndex == 10);
+            bool movingEastWest = (dir == Vehicle.Direction.East || dir == Vehicle.Direction.West);
             if (type == 3)
             {
                 if (vehicleType == 1)
@@ -203,25 +203,25 @@ namespace LanvoRix
                     // The one vehicle type that matches a bridge's carried type drives across when
                     // the direction differs from the orientation; every other type only passes
                     // where the direction matches the orientation.
-                    return flag ^ flag2;
+                    return runsEastWest ^ movingEastWest;
                 }
-                return (flag == flag2);
+                return (runsEastWest == movingEastWest);
             }
             else if (type == 5)
             {
                 if (vehicleType == 4)
                 {
-                    return flag ^ flag2;
+                    return runsEastWest ^ movingEastWest;
                 }
-                return (flag == flag2);
+                return (runsEastWest == movingEastWest);
             }
             else if (type == 6)
             {
                 if (vehicleType == 4)
                 {
-                    return flag ^ flag2;
+                    return runsEastWest ^ movingEastWest;
                 }
-                return (flag == flag2);
+                return (runsEastWest == movingEastWest);
             }
             return false;
         }

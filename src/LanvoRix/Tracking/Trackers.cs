@@ -19,8 +19,7 @@ namespace LanvoRix.Tracking
 		/// </summary>
 		public Trackers()
 		{
-			var gameInterface = IXBERO.Core.ServiceLocator.Find<IGameInterface>();
-			_trackers = new List<ITracker>(gameInterface.GetProviders<ITracker>());
+			_trackers = new List<ITracker>(IXBERO.Core.ServiceLocator.Find<IGameInterface>().GetProviders<ITracker>());
 		}
 		#endregion
 
@@ -38,7 +37,7 @@ namespace LanvoRix.Tracking
 				tracker.Track(gameEvent);
 		}
 
-		public void RemovedTracker(ITracker tracker)
+		public void RemoveTracker(ITracker tracker)
 		{
 			_trackers.Remove(tracker);
 		}
