@@ -41,7 +41,7 @@ namespace LanvoRix
 			Clickable button = target.GetComponent<Clickable>();
 			if (button == null)
 			{
-				button = target.AddComponent<Clickable>() as Clickable;
+				button = target.AddComponent<Clickable>();
 			}
 			
 			return button;

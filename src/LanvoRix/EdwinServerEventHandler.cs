@@ -108,7 +108,7 @@ namespace LanvoRix
 					{
 						Debug.LogError("Edwin server did not send a value for key 'adjust_registered_token'. Big problem; report to the server team immediately");
 
-						// Still want to track event, but don't want onRecievedNonRegisteredEventToken to come.
+						// Still want to track event, but don't want OnRecievedNewNonRegisteredEventToken to come.
 						if(adjust_tokens_seen.Count <= 1)
 							continue;
 					}

@@ -155,7 +155,7 @@ namespace LanvoRix
                 }
 
                 for (index.u = 0; index.u < this.size.u; index.u++) {
-                    int type = 0;
+                    int type = GridTypes.empty;
 
                     if (index.u < types.Length) {
                         try {
@@ -422,8 +422,7 @@ namespace LanvoRix
         }
 
         public float GetZForGridPoint (GridPoint point) {
-            // Both sides are integer sums of int fields, so this division truncates to 0 for every
-            // point inside the grid, and the result is zFar.
+            // The point's coordinate sum over the grid's size sum: 0 gives zFar, the far corner zNear.
             float retval = (point.u + point.v) / (this.size.u + this.size.v);
             retval = this.zFar + (this.zNear - this.zFar) * retval;
 

@@ -100,9 +100,9 @@ namespace LanvoRix
 			mesh.vertices = new Vector3[]
 			{
 				new Vector3(0f, 0f, 0f),
-				new Vector3((float)grid.Size.u * (grid.elementSize.x * 0.5f), (float)(-(float)grid.Size.u) * (grid.elementSize.y * 0.5f), 0f),
-				new Vector3((float)(grid.Size.u - grid.Size.v) * (grid.elementSize.x * 0.5f), (float)(-(float)(grid.Size.u + grid.Size.v)) * (grid.elementSize.y * 0.5f), 0f),
-				new Vector3((float)(-(float)grid.Size.v) * (grid.elementSize.x * 0.5f), (float)(-(float)grid.Size.v) * (grid.elementSize.y * 0.5f), 0f)
+				new Vector3(grid.Size.u * (grid.elementSize.x * 0.5f), -(float)grid.Size.u * (grid.elementSize.y * 0.5f), 0f),
+				new Vector3((grid.Size.u - grid.Size.v) * (grid.elementSize.x * 0.5f), -(float)(grid.Size.u + grid.Size.v) * (grid.elementSize.y * 0.5f), 0f),
+				new Vector3(-(float)grid.Size.v * (grid.elementSize.x * 0.5f), -(float)grid.Size.v * (grid.elementSize.y * 0.5f), 0f)
 			};
 			mesh.uv = new Vector2[]
 			{
@@ -127,8 +127,8 @@ namespace LanvoRix
 			Material material = new Material(shader);
 			material.mainTexture = tileTexture;
 			material.SetTexture("_ColorsTex", colorsTexture);
-			material.SetFloat("_GridU", (float)grid.Size.u);
-			material.SetFloat("_GridV", (float)grid.Size.v);
+			material.SetFloat("_GridU", grid.Size.u);
+			material.SetFloat("_GridV", grid.Size.v);
 			return material;
 		}
 

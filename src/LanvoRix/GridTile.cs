@@ -30,7 +30,7 @@ namespace LanvoRix
 		public bool canMirror = true;
 		public bool canHide = true;
 
-		public int requiredGridType = 3;
+		public int requiredGridType = (int)CIGEnums.SurfaceType.Grass;
 
 		#endregion Inspector Variables
 		//========================================

@@ -102,10 +102,9 @@ namespace LanvoRix
                 return;
             }
 
-            TimeOutInfo toi = _timeOutInfo[et];
             // Each event starts its own timer, so three quick events give three independent
             // timeouts.
-            _scheduler.StartRoutine(TimerCoroutine(et, toi));
+            _scheduler.StartRoutine(TimerCoroutine(et, _timeOutInfo[et]));
         }
 
         private IEnumerator TimerCoroutine(T et, TimeOutInfo toi)

@@ -36,9 +36,7 @@ namespace LanvoRix
 			position += offset;
 
 			var prefab = SingletonMonobehaviour<PlingAssetCollection>.Instance.GetAsset(plingType);
-			var pling = SingletonMonobehaviour<OverlayManager>.Instance.CreatePling(prefab, position);
-
-			return pling;
+			return SingletonMonobehaviour<OverlayManager>.Instance.CreatePling(prefab, position);
 		}
 		#endregion
 	}

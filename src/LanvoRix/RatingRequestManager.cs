@@ -63,8 +63,7 @@ namespace LanvoRix
 				Dictionary<string, object> root = Storage.Get(LocalStorageLifecycle).Root;
 				if (root.ContainsKey(LastShownKey))
 				{
-					string lastShown = (string)root[LastShownKey];
-					return DateTime.Parse(lastShown);
+					return DateTime.Parse((string)root[LastShownKey]);
 				}
 				return new DateTime(0L);
 			}

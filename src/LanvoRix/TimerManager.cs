@@ -487,7 +487,7 @@ namespace LanvoRix
 			List<Timer> localList = new List<Timer>(timers.Count);
 			foreach (T timer in timers)
 			{
-				localList.Add(timer as Timer);
+				localList.Add(timer);
 			}
 			foreach (Timer timer in localList)
 			{

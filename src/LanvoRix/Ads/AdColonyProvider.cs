@@ -28,7 +28,7 @@ namespace LanvoRix.Ads
             _isInitialized = false;
         }
 
-        /// <see cref="IAdProvider.Init"/>
+        /// <see cref="IVideoProvider.Init"/>
         public void Init()
         {
         }

@@ -40,8 +40,7 @@ namespace LanvoRix.Tracking
             else
             {
                 // Price times 100 times 0.7: a price of 1.99 gives 139.3.
-                double doubblePrice = Convert.ToDouble(e.Price * 100 * 0.7M);
-                Adjust.trackRevenue(doubblePrice, null, null);
+                Adjust.trackRevenue(Convert.ToDouble(e.Price * 100 * 0.7M), null, null);
             }
         }
     }

@@ -27,7 +27,7 @@ namespace LanvoRix.Tracking
             if (type is GoogleEvent)
             {
                 // The total minutes played is the event value.
-                return new GoogleEvent("Click events", Action, Data, (long)TimePlayed);
+                return new GoogleEvent("Click events", Action, Data, TimePlayed);
             }
             return null;
         }
@@ -88,7 +88,7 @@ namespace LanvoRix.Tracking
         }
     }
     /// <summary>
-    /// Sends an event with the amount of gold viewed in the store as its value.
+    /// Sends an event with the amount of gold spent as its value.
     /// </summary>
     public class MinGold : IGameEvent
     {
@@ -108,7 +108,7 @@ namespace LanvoRix.Tracking
             if (type is GoogleEvent)
             {
                 // The gold amount becomes the event value, widened to long.
-                return new GoogleEvent("Gold min", Action, Data, (long)Amount);
+                return new GoogleEvent("Gold min", Action, Data, Amount);
             }
             return null;
         }
