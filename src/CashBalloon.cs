@@ -25,11 +25,11 @@ public class CashBalloon : Balloon
     public override void OnIconClicked(BalloonView balloonView)
     {
         // Compute the reward
-        var city = gameState.Level;
+        var level = gameState.Level;
         // The multiplier is level / 10 with integer division, with a floor of 1. Levels 0–19 give
         // 20..49, since the integer Random.Range max is exclusive. Level 35 gives 60..149.
-        var many = UnityEngine.Random.Range(20 * Mathf.Max(1, city / 10), 50 * Mathf.Max(1, city / 10)); // The higher the city level, the more the player can make
-        var currency = new Currencies("Cash", many);
+        var amount = UnityEngine.Random.Range(20 * Mathf.Max(1, level / 10), 50 * Mathf.Max(1, level / 10)); // The higher the city level, the more the player can make
+        var currency = new Currencies("Cash", amount);
 
         // Apply the reward
         gameState.EarnCurrencies(currency, this);

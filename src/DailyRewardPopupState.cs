@@ -24,14 +24,14 @@ public class DailyRewardPopupState : PopupBaseState
     {
         Debug.Log("call show interstital 2 state");
     }
-    public void Collect2()
+    public void CollectDouble()
     {
-        // Collect3 runs only through the video callback, so the doubled reward depends on the SDK
-        // reporting success.
-        YcoolSDKManager.instance.WatchVideoSuccess(Collect3, 7);
+        // OnDoubleRewardVideoWatched runs only through the video callback, so the doubled reward
+        // depends on the SDK reporting success.
+        YcoolSDKManager.instance.WatchVideoSuccess(OnDoubleRewardVideoWatched, 7);
         Utils.Log("双倍领取");
     }
-    public void Collect3()
+    public void OnDoubleRewardVideoWatched()
     {
         SingletonMonobehaviour<DailyRewardsManager>.Instance.CollectX2();
         Utils.Log("获得双倍领取");

@@ -33,7 +33,7 @@ public class DailyRewardPopupView : PopupBaseView
 
     public void OnCollectDoubleClicked()
     {
-        ((DailyRewardPopupState)State).Collect2();
+        ((DailyRewardPopupState)State).CollectDouble();
         PopupState.ClosePopup();
     }
 }

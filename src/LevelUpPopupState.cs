@@ -59,15 +59,15 @@ public class LevelUpPopupState : PopupBaseState
             if (textArr[i].text.Contains("Continue"))
             {
                 textArr[i].text = "直接领取";
-                GameObject go1 = textArr[i].gameObject.transform.parent.gameObject;   
-                GameObject go2 = GameObject.Instantiate(go1, go1.transform.parent);
+                GameObject continueButton = textArr[i].gameObject.transform.parent.gameObject;   
+                GameObject videoButton = GameObject.Instantiate(continueButton, continueButton.transform.parent);
                 // Clone positions are local to the original button's parent.
-                go2.transform.localPosition = new Vector3(450, -355, 0);
-                gameObject3 = GameObject.Instantiate(go1, go1.transform.parent);
+                videoButton.transform.localPosition = new Vector3(450, -355, 0);
+                gameObject3 = GameObject.Instantiate(continueButton, continueButton.transform.parent);
                 gameObject3.transform.localPosition = new Vector3(1450, -355, 0);
-                go2.GetComponentInChildren<Text>().text = "三十倍奖励";
-                go2.GetComponent<Button>().onClick = new Button.ButtonClickedEvent();
-                go2.GetComponent<Button>().onClick.AddListener(WatchRewardVideo);
+                videoButton.GetComponentInChildren<Text>().text = "三十倍奖励";
+                videoButton.GetComponent<Button>().onClick = new Button.ButtonClickedEvent();
+                videoButton.GetComponent<Button>().onClick.AddListener(WatchRewardVideo);
             }
         }
     }
@@ -115,8 +115,7 @@ public class LevelUpPopupState : PopupBaseState
             }
         }
 
-        LevelUpPopupView popupView = (LevelUpPopupView)View; 
-        popupView.Show(level,
+        ((LevelUpPopupView)View).Show(level,
             Localization.Concat(
                 Localization.Key("reward_congratulations"), Localization.Literal(" "),
                 Localization.Format(Localization.Key("you_have_reached_level"), Localization.Integer(level)), Localization.Literal("!")),
@@ -176,15 +175,15 @@ public class LevelUpPopupState : PopupBaseState
     {
         GarletraSDKManager.instance.PostEvent("激励视频", "等级三倍奖励-请求");
         GarletraSDKManager.instance.TrackEvent("RewardVideo", "level_up_three_reward_request");
-        // DoubleReward only sets the flag, and only once the video succeeds. The reward itself is
-        // given in Leave.
-        GarletraSDKManager.instance.WatchVideoSuccess(new Action(DoubleReward), 6);
+        // EnableTripleReward only sets the flag, and only once the video succeeds. The reward
+        // itself is given in Leave.
+        GarletraSDKManager.instance.WatchVideoSuccess(EnableTripleReward, 6);
     }
 
     /// <summary>
     /// 三倍奖励
     /// </summary>
-    public void DoubleReward()
+    public void EnableTripleReward()
     {
         isThreeReward = true;
 

@@ -116,9 +116,9 @@ public class LevelUpPopupView : PopupBaseView
         _buildingsList.Add(levelUpBuilding);
       }
 
-      LevelUpBuilding levelUpBuilding2 = _buildingsList[i];
-      levelUpBuilding2.gameObject.SetActive(true);
-      levelUpBuilding2.SetBuilding(level, buildings[i]);
+      LevelUpBuilding card = _buildingsList[i];
+      card.gameObject.SetActive(true);
+      card.SetBuilding(level, buildings[i]);
     }
 
     // Leftover pooled cards are hidden rather than destroyed. Code that loops over _buildingsList

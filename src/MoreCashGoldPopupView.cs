@@ -17,14 +17,14 @@ public class MoreCashGoldPopupView : PopupBaseView {
     private Transform _buttonsContainerTransform;
     [SerializeField]
     private GameObject _paymentButtonPrefab;
-    private BuyMoreCurrencyButton.BuyMoreCurrency[] _paymentButtons;
+    private BuyMoreCurrencyButton.BuyMoreCurrency[] _paymentOptions;
     private List<GameObject> _instances = new List<GameObject>();
 
     public void UpdateInfo(CIG.Translation.ILocalizedString bodyText, BuyMoreCurrencyButton.BuyMoreCurrency[] paymentOptions)
     {
         _bodyText.LocalizedString = bodyText;
 	
-        _paymentButtons = paymentOptions;
+        _paymentOptions = paymentOptions;
 		
         // All previously instantiated payment buttons need to be removed
         for (int i = _instances.Count - 1; i > -1; i--) {
@@ -39,7 +39,7 @@ public class MoreCashGoldPopupView : PopupBaseView {
 
         // Put the new payment options into the buttons
 
-        for (int i = 0; i < _paymentButtons.Length; i++)
+        for (int i = 0; i < _paymentOptions.Length; i++)
         {
             GameObject instance = Instantiate(_paymentButtonPrefab);
             Transform instanceTransform = instance.transform;
@@ -47,8 +47,7 @@ public class MoreCashGoldPopupView : PopupBaseView {
             // Keeps the buttons in the same order as paymentOptions.
             instanceTransform.SetSiblingIndex(i);
 			
-            BuyMoreCurrencyButton buyMoreCurrencyButton = instance.GetComponent<BuyMoreCurrencyButton>();
-            buyMoreCurrencyButton.Data = _paymentButtons[i];
+            instance.GetComponent<BuyMoreCurrencyButton>().Data = _paymentOptions[i];
             _instances.Add(instance);
         }
         // Shown on every update; only the bank and close handlers destroy it.
@@ -72,7 +71,7 @@ public class MoreCashGoldPopupView : PopupBaseView {
 	{
 		_bodyText.LocalizedString = bodyText;
 		
-		_paymentButtons = paymentOptions;
+		_paymentOptions = paymentOptions;
 
 		// All previously instantiated payment buttons need to be removed
 		for (int i = _instances.Count - 1; i > -1; i--) {
@@ -83,15 +82,14 @@ public class MoreCashGoldPopupView : PopupBaseView {
 
 		// Put the new payment options into the buttons
 		
-		for (int i = 0; i < _paymentButtons.Length; i++)
+		for (int i = 0; i < _paymentOptions.Length; i++)
 		{
 			GameObject instance = Instantiate(_paymentButtonPrefab);
 			Transform instanceTransform = instance.transform;
 			instanceTransform.SetParent(_buttonsContainerTransform, false);
 			instanceTransform.SetSiblingIndex(i);
 			
-			BuyMoreCurrencyButton buyMoreCurrencyButton = instance.GetComponent<BuyMoreCurrencyButton>();
-			buyMoreCurrencyButton.Data = _paymentButtons[i];
+			instance.GetComponent<BuyMoreCurrencyButton>().Data = _paymentOptions[i];
 			_instances.Add(instance);
 		}
 		

@@ -100,7 +100,7 @@ public class ShopPopupState : PopupBaseState
     /// <summary>
     /// A crane pack, bought with gold.
     /// </summary>
-    public void HandleIAPItemClick1(QUAMEZAStoreProduct product)
+    public void HandleCraneItemClick(QUAMEZAStoreProduct product)
     {
         int cranes = product.CraneCount;
         SpendGold(product.Price, () => GarletraSDKManager.instance.AddCranes(cranes));
@@ -122,7 +122,7 @@ public class ShopPopupState : PopupBaseState
 
         if (cheapest != null)
         {
-            HandleIAPItemClick1(cheapest);
+            HandleCraneItemClick(cheapest);
         }
     }
 

@@ -217,8 +217,7 @@ public class ShopPopupView : PopupBaseView
 					var items = _sortedStoreProductViews[iapShopType];
 					for (int i = 0, imax = items.Count; i < imax; ++i)
 					{
-						var item = items[i];
-						item.SetVisible(iapShopType == category);
+						items[i].SetVisible(iapShopType == category);
 					}
 				}
 
@@ -264,7 +263,7 @@ public class ShopPopupView : PopupBaseView
 		_sortedStoreProductViews.Clear();
 
         // The crane prefab's currency icon is copied onto non-first cash buttons below.
-        GameObject _sezameCanIcon = _cranePrefab.transform.Find("Button/CurrencyIcon").gameObject;
+        GameObject goldCurrencyIcon = _cranePrefab.transform.Find("Button/CurrencyIcon").gameObject;
 
         foreach (var shopTypeCurrencyPair in currencyIAPShopMapping)
 		{
@@ -304,23 +303,23 @@ public class ShopPopupView : PopupBaseView
                     : sp.Price / _currency;
                 // Ratio of this item's price per unit to the base rate; 1 (no discount) if either
                 // rate is zero. Example: base 0.01, item 0.008 gives 0.8 and a lerp value of 0.2.
-                decimal _savePercent = (_baseCoefficient <= 0 || _coefficient <= 0)
+                decimal _priceRatio = (_baseCoefficient <= 0 || _coefficient <= 0)
                     ? 1m
                     : _coefficient / _baseCoefficient;
-                var _tempLerp = (float)(1m - _savePercent);
+                var _discountLerp = (float)(1m - _priceRatio);
 
                 // For the regular gold shop only the first product gets a view; the rest are still
                 // registered with the SDK below.
                 if (i <= 0 || shopTypeCurrencyPair.Key != CIGEnums.ShopType.Shop_gold)
                 {
                     var item = Instantiate(_iapPrefab);
-                    item.Init(sp, shopTypeCurrencyPair.Key, i, _tempLerp, OnIAPItemClick, shopTypeCurrencyPair.Key == CIGEnums.ShopType.Shop_cashSale || shopTypeCurrencyPair.Key == CIGEnums.ShopType.Shop_goldSale);
+                    item.Init(sp, shopTypeCurrencyPair.Key, i, _discountLerp, OnIAPItemClick, shopTypeCurrencyPair.Key == CIGEnums.ShopType.Shop_cashSale || shopTypeCurrencyPair.Key == CIGEnums.ShopType.Shop_goldSale);
                     item.transform.SetParent(_iapItemsContainer, false);
 
                     if (shopTypeCurrencyPair.Key == CIGEnums.ShopType.Shop_cash && i != 0)
                     {
                         GameObject _goButtonContainer = item.transform.Find("Button").gameObject;
-                        Instantiate(_sezameCanIcon, _goButtonContainer.transform, false);
+                        Instantiate(goldCurrencyIcon, _goButtonContainer.transform, false);
                     }
 
                     item.SetVisible(false);
@@ -352,7 +351,7 @@ public class ShopPopupView : PopupBaseView
 			sp.Price = GetPriceCrane(i);
 			sp.FormattedPrice = GetPriceFormattedCrane(i);
 			var item = Instantiate(_cranePrefab);
-			item.Init(sp, Localization.Literal(sp.FormattedPrice), i, OnIAPItemClick1);
+			item.Init(sp, Localization.Literal(sp.FormattedPrice), i, OnCraneItemClick);
 			item.transform.SetParent(_iapItemsContainer, false);
 			item.SetVisible(false);
 			craneItems.Add(item);
@@ -399,8 +398,7 @@ public class ShopPopupView : PopupBaseView
 		}
 
 		var view = GetBuildingShopItemView(go);
-		var building = _shopBuildings[index];
-		view.Init(building, index >= _firstLockedIndex, OnBuildingItemClick);
+		view.Init(_shopBuildings[index], index >= _firstLockedIndex, OnBuildingItemClick);
 		return true;
 	}
 
@@ -455,8 +453,8 @@ public class ShopPopupView : PopupBaseView
 
 	private List<CIGBuilding> FilterBuildings(CIGBuilding[] buildings)
 	{
-		// The number of level entries is used as the current level.
-		int currentLevel = SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().Levels.Length;
+		// The number of level entries, which is the highest level.
+		int maxLevel = SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().Levels.Length;
 		List<CIGBuilding> result = new List<CIGBuilding>();
 		List<CIGBuilding> locked = new List<CIGBuilding>();
 		List<CIGBuilding> upcomingUnlocks = new List<CIGBuilding>();
@@ -468,10 +466,10 @@ public class ShopPopupView : PopupBaseView
 				continue;
 			}
 
-			// Buildings whose first unlock level is above the current level are hidden entirely;
+			// Buildings whose first unlock level is above the highest level are hidden entirely;
 			// no unlock levels means available from the start.
-			bool xiaoDaoUnlocked = (building.unlockLevels.Length == 0 || building.unlockLevels[0] <= currentLevel);
-			if (!xiaoDaoUnlocked)
+			bool unlockable = (building.unlockLevels.Length == 0 || building.unlockLevels[0] <= maxLevel);
+			if (!unlockable)
 			{
 				continue;
 			}
@@ -568,9 +566,9 @@ public class ShopPopupView : PopupBaseView
 		((ShopPopupState)State).HandleIAPItemClick(product);
 	}
 
-	private void OnIAPItemClick1(QUAMEZAStoreProduct product)
+	private void OnCraneItemClick(QUAMEZAStoreProduct product)
 	{
-		((ShopPopupState)State).HandleIAPItemClick1(product);
+		((ShopPopupState)State).HandleCraneItemClick(product);
 	}
 
 	private void OnBuildingItemClick(CIGBuilding building)

@@ -25,10 +25,10 @@ public class XPBalloon : Balloon
     public override void OnIconClicked(BalloonView balloonView)
     {
         // Compute the reward
-        var city = gameState.Level;
+        var level = gameState.Level;
         // Same scaling as the cash balloon: levels 0–19 give 2..4 XP, and level 35 gives 6..14.
-        var many = UnityEngine.Random.Range(2 * Mathf.Max(1, city / 10), 5 * Mathf.Max(1, city / 10)); // The higher the city level, the more the player can make
-        var currency = new Currencies("XP", many);
+        var amount = UnityEngine.Random.Range(2 * Mathf.Max(1, level / 10), 5 * Mathf.Max(1, level / 10)); // The higher the city level, the more the player can make
+        var currency = new Currencies("XP", amount);
 
         // Apply the reward
         gameState.EarnCurrencies(currency, this);
