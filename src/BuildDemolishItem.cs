@@ -102,8 +102,7 @@ public class BuildDemolishItem : MonoBehaviour
 			}
 			else
 			{
-				TimeSpan timeleft = TimeSpan.FromSeconds(secondsToConstruct);
-				_timeLeft.LocalizedString = Localization.TimeSpan(timeleft, false);
+				_timeLeft.LocalizedString = Localization.TimeSpan(TimeSpan.FromSeconds(secondsToConstruct), false);
 			}
 		}
 	}
@@ -124,8 +123,7 @@ public class BuildDemolishItem : MonoBehaviour
 			}
 			else if(_building.State == BuildingState.WaitingForDemolishing)
 			{
-				Destroyer destroyer = LanvoRix.IsometricIsland.Current.destroyer;
-				return destroyer.GetTimeTillDestroyed(_building);
+				return LanvoRix.IsometricIsland.Current.destroyer.GetTimeTillDestroyed(_building);
 			}
 			else if(_building is CIGBuilding)
 			{

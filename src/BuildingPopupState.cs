@@ -410,9 +410,7 @@ public class BuildingPopupState : PopupBaseState
                 // comes from the lower-cased enum name, so a surface named X uses "surfacetype_x".
                 if (requiredType != (int) CIGEnums.SurfaceType.NONE)
                 {
-                    var surface = (CIGEnums.SurfaceType) requiredType;
-                    var lowerCaseSurface = surface.ToString().ToLower();
-                    var surfaceKey = string.Format("surfacetype_{0}", lowerCaseSurface);
+                    var surfaceKey = string.Format("surfacetype_{0}", ((CIGEnums.SurfaceType) requiredType).ToString().ToLower());
 
                     ((BuildingPopupView)View).SetSubtitle(Localization.Format(Localization.Key("must_be_built_on"), Localization.Key(surfaceKey)));
                 }

@@ -20,8 +20,7 @@ public class BulldozerQueuePopupState : PopupBaseState
 
         // The list is built from every Building in the scene, not from the destroyer, so it holds
         // both buildings being demolished and buildings still waiting their turn.
-        Building[] allBuildings = UnityEngine.Object.FindObjectsOfType<Building>();
-        foreach (Building building in allBuildings)
+        foreach (Building building in UnityEngine.Object.FindObjectsOfType<Building>())
         {
             if (building.State == BuildingState.Demolishing || building.State == BuildingState.WaitingForDemolishing)
                 demolitionList.Add(building);
@@ -57,8 +56,7 @@ public class BulldozerQueuePopupState : PopupBaseState
                 // not the spend succeeds.
                 ClosePopup();
 
-                CIGGameState gameState = IXBERO.Core.SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>();
-                gameState.SpendCurrencies(cost, (bool ok, Currencies spent) => {
+                IXBERO.Core.SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().SpendCurrencies(cost, (bool ok, Currencies spent) => {
                     if (ok)
                     {
                         // Only the Cash part of the cost is recorded, rounded to a whole number.

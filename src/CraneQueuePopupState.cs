@@ -50,8 +50,7 @@ public class CraneQueuePopupState : PopupBaseState
                 // spend.
                 ClosePopup();
                 
-                CIGGameState gameState = IXBERO.Core.SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>();
-                gameState.SpendCurrencies1(cost, 0, (bool ok, Currencies spent) =>
+                IXBERO.Core.SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().SpendCurrencies1(cost, 0, (bool ok, Currencies spent) =>
                 {
                     if (ok)
                     {

@@ -87,7 +87,7 @@ public class CraneQueuePopupView : BuildDemolishPopupView
       {
         // Remaining time is truncated, so 4.9 seconds counts as 4.
         int timeLeft = (int)info.Timeleft;
-        decimal cost = (decimal)GoldCostUtility.GetSpeedupCostGoldForSeconds(timeLeft);
+        decimal cost = GoldCostUtility.GetSpeedupCostGoldForSeconds(timeLeft);
 
         maxCost = Math.Max(maxCost, cost);
         totalCost += cost;

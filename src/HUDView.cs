@@ -479,7 +479,7 @@ public class HUDView : GUIView
     {
         // Happiness is shown as happiness over housing, floored at zero; with no housing it shows
         // 100%. Example: 30 happiness over 40 housing gives 75%.
-        float happinessPercent = housing != 0 ? (Mathf.Max(0, (float)happiness / (float)housing)) : 1f;
+        float happinessPercent = housing != 0 ? (Mathf.Max(0, (float)happiness / housing)) : 1f;
         _happinessLabel.LocalizedString = Localization.Percentage(happinessPercent);
         _happinessProgressBar.value = progress;
     }

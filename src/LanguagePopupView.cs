@@ -34,14 +34,13 @@ using UnityEngine;
             
             _switchingLanguage = true;
             
-            var languageState = State as LanguagePopupState;
-            languageState.SelectLanguage(culture);
+            (State as LanguagePopupState).SelectLanguage(culture);
         }
 
         private void InitializeLangButtons()
         {
             // One flag button is created per available culture, in the order of that list.
-            for (int i = 0, length = ((ICollection<Localization.Culture>)Localization.AvailableCultures).Count; i < length; i++)
+            for (int i = 0, length = Localization.AvailableCultures.Length; i < length; i++)
             {
                 var langButton = Instantiate(_flagButtonPrefab);
                 langButton.transform.SetParent(_contentTransform, false);
