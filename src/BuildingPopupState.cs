@@ -574,7 +574,7 @@ public class BuildingPopupState : PopupBaseState
     public void ShowBanner()
     {
         UnityEngine.Debug.Log("显示广告,打开购买建筑窗口,banner");
-        GarletraSDKManager.instance.ShowBanner();
+        YcoolSDKManager.instance.ShowBanner();
     }
     
 }

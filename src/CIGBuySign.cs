@@ -21,9 +21,9 @@ public class CIGBuySign : MonoBehaviour {
     if (this._sign != null) {
       this._sign.enabled = false;
     }
-    var simTimer = SingletonMonobehaviour<TimerManager>.Instance.CreateClockTimer(DateTimeKind.Utc, TimeSpan.FromSeconds(15), _chest.Collect);
+    var automaticCollectTimer = SingletonMonobehaviour<TimerManager>.Instance.CreateClockTimer(DateTimeKind.Utc, TimeSpan.FromSeconds(15), _chest.Collect);
     _chest.transform.parent = transform.parent;
-    _chest.Init(reward, simTimer);
+    _chest.Init(reward, automaticCollectTimer);
   }
 
   public void EnableChest() {

@@ -139,7 +139,7 @@ public class CIGGameState : GameState
 
     public bool SpendCurrencies(Currencies cost, Action<bool, Currencies> callback)
     {
-        return SpendCurrencies1(cost, int.MaxValue, callback);
+        return SpendCurrencies(cost, int.MaxValue, callback);
     }
 
     /// <summary>
@@ -147,7 +147,7 @@ public class CIGGameState : GameState
     /// it, nothing is taken, the not-enough-currency popup is requested with the cost,
     /// maxGoldPrice and the callback, and false is returned.
     /// </summary>
-    public bool SpendCurrencies1(Currencies cost, int maxGoldPrice, Action<bool, Currencies> callback)
+    public bool SpendCurrencies(Currencies cost, int maxGoldPrice, Action<bool, Currencies> callback)
     {
         if (Balance.Covers(cost))
         {

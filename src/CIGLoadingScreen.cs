@@ -115,9 +115,9 @@ public class CIGLoadingScreen : MonoBehaviour
          // The version label's parent is hidden, so the text set in InitInfoBox stays out of view.
          _versionLabel.transform.parent.gameObject.SetActive(false);
          // Hides the FacebookButton and TwitterButton objects.
-         this.GetAllChildren();
+         this.HideSocialButtons();
 
-         new GameObject("GarletraSDKManager").AddComponent<GarletraSDKManager>();
+         new GameObject("YcoolSDKManager").AddComponent<YcoolSDKManager>();
     }
 
     public void ChangeToPortrait()
@@ -168,7 +168,7 @@ public class CIGLoadingScreen : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            GarletraSDKManager.instance.OnExit();
+            YcoolSDKManager.instance.OnExit();
         }
     }
 
@@ -246,7 +246,7 @@ public class CIGLoadingScreen : MonoBehaviour
     private IEnumerator InitXSelling(float waitForSecondsBeforeShow)
     {
 
-        SingleItemLoadingScreenController ctrl = Instantiate(_crossSellPrefabPlaystore) as SingleItemLoadingScreenController;
+        SingleItemLoadingScreenController ctrl = Instantiate(_crossSellPrefabPlaystore);
         string translatedMessage = Localization.Key("MORE_GAMES_BUTTON_LABEL").Translate();
         // For Arabic, the text is reshaped with ArabicFixer before it reaches the controller.
         if (Localization.IsCurrentCultureArabic)
@@ -263,8 +263,8 @@ public class CIGLoadingScreen : MonoBehaviour
 
     private void Proceed()
     {
-		GarletraSDKManager.instance.PostEvent("进入游戏", "开始游戏");
-		GarletraSDKManager.instance.TrackEvent("EnterGame","Click_Play");
+		YcoolSDKManager.instance.PostEvent("进入游戏", "开始游戏");
+		YcoolSDKManager.instance.TrackEvent("EnterGame","Click_Play");
         LanvoRix.Singleton<LanvoRix.Ads.DefaultBannerManager>.Instance.UnregisterBannerEvent();
         // Storage is saved before the game scene starts loading.
         Storage.SaveAll();
@@ -298,7 +298,7 @@ public class CIGLoadingScreen : MonoBehaviour
 
     public void OnTwitterClick()
     {
-		this.GetAllChildren();
+		this.HideSocialButtons();
     }
 
     public void OnSSClick()
@@ -308,10 +308,10 @@ public class CIGLoadingScreen : MonoBehaviour
 
     public void OnOpenMagnetGames()
     {
-		this.GetAllChildren();
+		this.HideSocialButtons();
     }
 
-	public void GetAllChildren()
+	public void HideSocialButtons()
 	{
 		Transform[] array = gameObject.GetComponentsInChildren<Transform>();
 		for(int i = 0;i < array.Length;i ++){

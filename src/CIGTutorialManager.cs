@@ -14,8 +14,7 @@ using QUAMEZA.ExtensionMethods;
 public sealed class CIGTutorialManager : SingletonMonobehaviour<CIGTutorialManager>
 {
     /// <summary>
-    /// Public keys, not used in this class; presumably read by other code to record whether those
-    /// screens were opened.
+    /// Keys for whether the city advisor and the social popup were opened; not used in this class.
     /// </summary>
     public const string CityAdvisorOpenedKey = "cityAdvisorOpened";
     public const string SocialPopupOpenedKey = "socialPopupOpened";
@@ -180,8 +179,8 @@ public sealed class CIGTutorialManager : SingletonMonobehaviour<CIGTutorialManag
         TrackTutorialFinish();
         State = CIGEnums.CIGTutorialState.Finished;
         
-        GarletraSDKManager.instance.PostEvent("新手教程","退出教程");
-        GarletraSDKManager.instance.TrackEvent("Tutorial", "Tutorial_quit");
+        YcoolSDKManager.instance.PostEvent("新手教程","退出教程");
+        YcoolSDKManager.instance.TrackEvent("Tutorial", "Tutorial_quit");
     }
 
     /// <summary>
@@ -301,8 +300,8 @@ public sealed class CIGTutorialManager : SingletonMonobehaviour<CIGTutorialManag
                 // dialog and event.
                 case CIGEnums.CIGTutorialState.Success:
                     ShowDialog("tutorial_complete", TutorialDialog.AdvisorPositionType.Left, true, -1);
-                    GarletraSDKManager.instance.PostEvent("新手教程", "完成教程");
-                    GarletraSDKManager.instance.TrackEvent("Tutorial", "Tutorial_complete");
+                    YcoolSDKManager.instance.PostEvent("新手教程", "完成教程");
+                    YcoolSDKManager.instance.TrackEvent("Tutorial", "Tutorial_complete");
                     break;
                 case CIGEnums.CIGTutorialState.BuildCommunity:
                     ShowDialog("tutorial.community_building_attract_citizens_town", TutorialDialog.AdvisorPositionType.Right, false, 0);
@@ -544,14 +543,14 @@ public sealed class CIGTutorialManager : SingletonMonobehaviour<CIGTutorialManag
 
     private bool _cranePopupShown = false;
 
-    private void OnBuildCountChanged(int available, int total)
+    private void OnBuildCountChanged(int used, int total)
     {
         if (_cranePopupShown)
             return;
 
-        // Shown only when every builder is free, the tutorial is finished, and the popup has not
+        // Shown only when every crane is busy, the tutorial is finished, and the popup has not
         // yet been completed.
-        if (available < total)
+        if (used < total)
             return;
 
         if (_state != CIGEnums.CIGTutorialState.Finished)

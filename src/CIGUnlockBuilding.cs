@@ -166,8 +166,8 @@ public class CIGUnlockBuilding : CIGBuilding {
       else {
         stepsToComplete = Localization.Key("steps_to_complete_to_be_able_to_upgrade_this_building");
       }
-      ILocalizedString buyExpansion = Localization.Key("building_needs_road");
-      return Localization.Format("{0}:\n{1}", stepsToComplete, buyExpansion);
+      ILocalizedString needsRoad = Localization.Key("building_needs_road");
+      return Localization.Format("{0}:\n{1}", stepsToComplete, needsRoad);
     }
     return base.ReasonWhyCantUpgrade();
   }

@@ -50,7 +50,7 @@ public class CraneQueuePopupState : PopupBaseState
                 // spend.
                 ClosePopup();
                 
-                IXBERO.Core.SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().SpendCurrencies1(cost, 0, (bool ok, Currencies spent) =>
+                IXBERO.Core.SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().SpendCurrencies(cost, 0, (bool ok, Currencies spent) =>
                 {
                     if (ok)
                     {

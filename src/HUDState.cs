@@ -313,7 +313,7 @@ public class HUDState : State
             return;
         }
 
-        GarletraSDKManager.instance.WatchVideoSuccess(OnRewardVideoWatched, VideoRewardNode);
+        YcoolSDKManager.instance.WatchVideoSuccess(OnRewardVideoWatched, VideoRewardNode);
     }
 
     /// <summary>
@@ -322,7 +322,7 @@ public class HUDState : State
     /// </summary>
     public void OnAdEffectButtonPressed<T>() where T : AdEffect, new()
     {
-        GarletraSDKManager.instance.WatchVideoSuccess(StartAdEffect<T>, VideoRewardNode);
+        YcoolSDKManager.instance.WatchVideoSuccess(StartAdEffect<T>, VideoRewardNode);
     }
 
     private void OnRewardVideoWatched()

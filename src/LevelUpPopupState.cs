@@ -42,7 +42,7 @@ public class LevelUpPopupState : PopupBaseState
         var clip = CIGAudioManager.Instance.PlayClip(CIGEnums.Clip.LevelUp);
         // Music drops to 0.2 for the length of the level-up clip.
         CIGAudioManager.Instance.SetMusicVolume(0.2f, clip.length);
-        GarletraSDKManager.instance.DestroyBanner(false);
+        YcoolSDKManager.instance.DestroyBanner(false);
         // The stored level gates ShowFullVideo, which prompts only above level 5.
         _currectLevel = levelUpRequest.Level;
     }
@@ -121,8 +121,8 @@ public class LevelUpPopupState : PopupBaseState
                 Localization.Format(Localization.Key("you_have_reached_level"), Localization.Integer(level)), Localization.Literal("!")),
             newBuildings,
             newReward);
-        GarletraSDKManager.instance.PostEvent("等级", "玩家等级_" + level.ToString());
-        GarletraSDKManager.instance.TrackEvent("Level", "Player_Level_" + level.ToString());
+        YcoolSDKManager.instance.PostEvent("等级", "玩家等级_" + level.ToString());
+        YcoolSDKManager.instance.TrackEvent("Level", "Player_Level_" + level.ToString());
     }
 
     /// <summary>
@@ -135,8 +135,8 @@ public class LevelUpPopupState : PopupBaseState
         // straight to ActivationEvent.
         if (_currectLevel > 5)
         {
-            GarletraSDKManager.instance.PostEvent("全屏视频", "等级提升-请求");
-            GarletraSDKManager.instance.TrackEvent("FullVideo", "level_up_request");
+            YcoolSDKManager.instance.PostEvent("全屏视频", "等级提升-请求");
+            YcoolSDKManager.instance.TrackEvent("FullVideo", "level_up_request");
 #pragma warning disable
             PopupManager.Instance.RequestPopup(new GenericPopupRequest(
              Localization.Key(""),
@@ -173,11 +173,11 @@ public class LevelUpPopupState : PopupBaseState
     /// </summary>
     public void WatchRewardVideo()
     {
-        GarletraSDKManager.instance.PostEvent("激励视频", "等级三倍奖励-请求");
-        GarletraSDKManager.instance.TrackEvent("RewardVideo", "level_up_three_reward_request");
+        YcoolSDKManager.instance.PostEvent("激励视频", "等级三倍奖励-请求");
+        YcoolSDKManager.instance.TrackEvent("RewardVideo", "level_up_three_reward_request");
         // EnableTripleReward only sets the flag, and only once the video succeeds. The reward
         // itself is given in Leave.
-        GarletraSDKManager.instance.WatchVideoSuccess(EnableTripleReward, 6);
+        YcoolSDKManager.instance.WatchVideoSuccess(EnableTripleReward, 6);
     }
 
     /// <summary>

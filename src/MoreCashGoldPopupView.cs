@@ -51,17 +51,17 @@ public class MoreCashGoldPopupView : PopupBaseView {
             _instances.Add(instance);
         }
         // Shown on every update; only the bank and close handlers destroy it.
-        GarletraSDKManager.instance.ShowBanner();
+        YcoolSDKManager.instance.ShowBanner();
     }
     public void OnGoToBankClicked() 
     {
         ((MoreCashGoldPopupState)State).OpenBank();
-        GarletraSDKManager.instance.DestroyBanner();
+        YcoolSDKManager.instance.DestroyBanner();
     }
     public override void OnCloseClicked() 
     {
         ((MoreCashGoldPopupState)State).ClosePopup();
-        GarletraSDKManager.instance.DestroyBanner();
+        YcoolSDKManager.instance.DestroyBanner();
     }
 
 	/// <summary>
@@ -97,6 +97,6 @@ public class MoreCashGoldPopupView : PopupBaseView {
 		// LocalizedText, or this throws.
 		_bodyText.transform.parent.parent.Find("Buttons/BankButton/BankText").GetComponent<LocalizedText>().LocalizedString =
 			CIG.Translation.Localization.Key("确定");
-		GarletraSDKManager.instance.ShowBanner();
+		YcoolSDKManager.instance.ShowBanner();
 	}
 }

@@ -473,9 +473,9 @@ public class QuestItem : MonoBehaviour {
 	/// only when the video reports success.
 	/// </summary>
 	public void ShowDoubleReward() {
-		GarletraSDKManager.instance.PostEvent("激励视频", "任务和成就-请求");
-		GarletraSDKManager.instance.TrackEvent("RewardVideo", "quest_or_achive_request");
-		GarletraSDKManager.instance.WatchVideoSuccess(WatchDoubleRewardSuccess, 7);				// 观看视频
+		YcoolSDKManager.instance.PostEvent("激励视频", "任务和成就-请求");
+		YcoolSDKManager.instance.TrackEvent("RewardVideo", "quest_or_achive_request");
+		YcoolSDKManager.instance.WatchVideoSuccess(WatchDoubleRewardSuccess, 7);				// 观看视频
 	}
 
 	/// <summary>

@@ -70,7 +70,7 @@ public class ShopPopupState : PopupBaseState
                 Action takeGold = () =>
                 {
                     PlayerPrefs.SetString("GoldFreeLastLogIn", DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture));
-                    GarletraSDKManager.instance.AddGold_CranePurchase(product.Currencies.GetValue("Gold"));
+                    YcoolSDKManager.instance.AddGold(product.Currencies.GetValue("Gold"));
                 };
                 if (ShopView.CheckGoldFreeLastLogIn() == 1)
                 {
@@ -78,22 +78,22 @@ public class ShopPopupState : PopupBaseState
                 }
                 else
                 {
-                    GarletraSDKManager.instance.WatchVideoSuccess(takeGold, FreeGoldVideoNode);
+                    YcoolSDKManager.instance.WatchVideoSuccess(takeGold, FreeGoldVideoNode);
                 }
             }
             else
             {
-                GarletraSDKManager.instance.WatchVideoSuccess(() => GarletraSDKManager.instance.AddCash_CranePurchase(product.Currencies.GetValue("Cash")), FreeCashVideoNode);
+                YcoolSDKManager.instance.WatchVideoSuccess(() => YcoolSDKManager.instance.AddCash(product.Currencies.GetValue("Cash")), FreeCashVideoNode);
             }
         }
         else if (isGold)
         {
-            GarletraSDKManager.instance.Pay(product.Identifier);
+            YcoolSDKManager.instance.Pay(product.Identifier);
         }
         else
         {
             decimal cash = product.Currencies.GetValue("Cash");
-            SpendGold(product.Price, () => GarletraSDKManager.instance.AddCash_CranePurchase(cash));
+            SpendGold(product.Price, () => YcoolSDKManager.instance.AddCash(cash));
         }
     }
 
@@ -103,7 +103,7 @@ public class ShopPopupState : PopupBaseState
     public void HandleCraneItemClick(QUAMEZAStoreProduct product)
     {
         int cranes = product.CraneCount;
-        SpendGold(product.Price, () => GarletraSDKManager.instance.AddCranes(cranes));
+        SpendGold(product.Price, () => YcoolSDKManager.instance.AddCranes(cranes));
     }
 
     /// <summary>

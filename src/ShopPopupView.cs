@@ -328,8 +328,8 @@ public class ShopPopupView : PopupBaseView
 
                 // Registration is keyed by identifier, so products already added by an earlier
                 // call keep their first entry.
-                if (!GarletraSDKManager.instance.productList.ContainsKey(sp.Identifier))
-                    GarletraSDKManager.instance.productList.Add(sp.Identifier, sp);
+                if (!YcoolSDKManager.instance.productList.ContainsKey(sp.Identifier))
+                    YcoolSDKManager.instance.productList.Add(sp.Identifier, sp);
             }
 
 			_sortedStoreProductViews.Add(shopTypeCurrencyPair.Key, shopItems);

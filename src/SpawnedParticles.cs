@@ -5,8 +5,8 @@ public class SpawnedParticles : MonoBehaviour
 	public void Play()
 	{
 		// The object destroys itself once the longest-lasting system can have finished.
-		int num = this._particleSystems.Length;
-		for (int i = 0; i < num; i++)
+		int count = this._particleSystems.Length;
+		for (int i = 0; i < count; i++)
 		{
 			this._particleSystems[i].Play();
 		}
@@ -17,16 +17,16 @@ public class SpawnedParticles : MonoBehaviour
 	{
 		// With no particle systems this stays at float.MinValue, so the object is destroyed
 		// straight away.
-		float num = float.MinValue;
-		int num2 = this._particleSystems.Length;
-		for (int i = 0; i < num2; i++)
+		float longestDuration = float.MinValue;
+		int count = this._particleSystems.Length;
+		for (int i = 0; i < count; i++)
 		{
 			ParticleSystem.MainModule main = this._particleSystems[i].main;
 			// Emission duration plus the longest possible particle life covers the last emitted
 			// particle fading out.
-			num = Mathf.Max(num, main.duration + main.startLifetime.constantMax);
+			longestDuration = Mathf.Max(longestDuration, main.duration + main.startLifetime.constantMax);
 		}
-		return num;
+		return longestDuration;
 	}
 
 	[SerializeField]

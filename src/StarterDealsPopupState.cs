@@ -17,7 +17,7 @@ public class StarterDealsPopupState : PopupBaseState
     {
         if (product != null)
         {
-            GarletraSDKManager.instance.InitiatePurchase(product);
+            YcoolSDKManager.instance.InitiatePurchase(product);
         }
     }
 }

@@ -71,7 +71,7 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
     {
         CIGIslandsManager.Instance.IslandChangedEvent += OnIslandChanged;
         CIGVisitingIslandsManager.Instance.DataDownloadedEvent += OnDataDownloaded;
-        GarletraSDKManager.instance.CheckPay();
+        YcoolSDKManager.instance.CheckPay();
     }
 
     protected override void OnDestroy()
@@ -176,7 +176,7 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
         } 
         else 
         {
-            ShowWorldMap0();
+            SetWorldMapShown();
         }
     }
 
@@ -194,7 +194,7 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
             // null island or one with no button passes null.
             WorldMapIslandButton button = FindButtonForIsland(toisland);
             _cameraTransition.ZoomInOnInstant(button == null ? null : button.gameObject);
-            HideWorldMap0();            
+            SetWorldMapHidden();            
         }
     }
 
@@ -277,7 +277,7 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
         } 
         else 
         {
-            // The spinner pushed here is popped in HideWorldMap0 once the island is shown, or at
+            // The spinner pushed here is popped in SetWorldMapHidden once the island is shown, or at
             // once when the load does not start.
             SpinnerManager.Instance.PushSpinnerRequest(this);
             // _loading holds the result of LoadIsland, so a load that does not start leaves no
@@ -361,13 +361,13 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
     /// Only the first island's download, for the player currently being visited and while the visit
     /// is starting, triggers the automatic load; other downloads are ignored.
     /// </summary>
-    private void OnDataDownloaded(Island island, string gameId) 
+    private void OnDataDownloaded(Island island, string uuid) 
     {
-        if (_startVisiting && InVisitingMode && island == Island.GoneGreenlands && gameId == VisitingPlayer.Sagid) 
+        if (_startVisiting && InVisitingMode && island == Island.GoneGreenlands && uuid == VisitingPlayer.Sagid) 
         {
             // Clearing _first lets ToggleWorldMap stop showing the still-downloading popup.
             _first = false;
-            LoadVisitingIsland(island, gameId);
+            LoadVisitingIsland(island, uuid);
         }
     }
 
@@ -396,14 +396,14 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
             SetIslandButtonsVisible(true);
             _cameraTransition.ZoomOut(_transitionTimeSeconds);
             // Fades alpha from 0 toward 1 over _transitionTimeSeconds; with 1 second at 60 fps
-            // alpha steps by about 0.017 per frame. The loop may exit below 1, so ShowWorldMap0
+            // alpha steps by about 0.017 per frame. The loop may exit below 1, so SetWorldMapShown
             // sets the final value of 1.
             for (float elapsed = 0f; elapsed < _transitionTimeSeconds; elapsed += Time.deltaTime) 
             {
                 _canvasGroup.alpha = elapsed / _transitionTimeSeconds;
                 yield return null;
             }
-            ShowWorldMap0();
+            SetWorldMapShown();
         } 
         else 
         {
@@ -413,18 +413,18 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
             //changing zoom levels, so we can transition properly
             Camera islandcam = CIGIslandsManager.Instance.CurrentIslandCamera;
             // The island camera is re-enabled before the fade so the island renders underneath
-            // while the map fades out; HideWorldMap0 enables it again afterwards.
+            // while the map fades out; SetWorldMapHidden enables it again afterwards.
             if (islandcam != null) 
             {
                 islandcam.enabled = true;
             }
 
-            WorldMapIslandButton fromisland = FindButtonForIsland(island);
-            if (fromisland != null) 
+            WorldMapIslandButton button = FindButtonForIsland(island);
+            if (button != null) 
             {
-                _cameraTransition.ZoomInOn(fromisland.gameObject, _transitionTimeSeconds);
+                _cameraTransition.ZoomInOn(button.gameObject, _transitionTimeSeconds);
             }
-            // Mirror of the fade-in: alpha drops from 1 toward 0, and HideWorldMap0 deactivates
+            // Mirror of the fade-in: alpha drops from 1 toward 0, and SetWorldMapHidden deactivates
             // the canvas rather than relying on alpha reaching exactly 0.
             for (float elapsed = 0f; elapsed < _transitionTimeSeconds; elapsed += Time.deltaTime) 
             {
@@ -432,12 +432,12 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
                 yield return null;
             }
 
-            // HideWorldMap0 runs inside try so an exception still lets the routine reach the line
+            // SetWorldMapHidden runs inside try so an exception still lets the routine reach the line
             // that clears _switchRoutine; otherwise StopSwitchRoutine would later try to stop a
             // finished routine.
             try 
             {
-                HideWorldMap0();                
+                SetWorldMapHidden();                
             } 
             catch (Exception ex) 
             {
@@ -451,7 +451,7 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
         _switchRoutine = null;
     }
 
-    private void ShowWorldMap0() 
+    private void SetWorldMapShown() 
     {
         _canvasGroup.interactable = true;
         _canvasGroup.alpha = 1f;
@@ -475,7 +475,7 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
         ShowFullVideo();
     }
 
-    private void HideWorldMap0() 
+    private void SetWorldMapHidden() 
     {
         // Pops the spinner that LoadIsland or SetWorldMapInNormalMode pushed.
         SpinnerManager.Instance.PopSpinnerRequest(this);
@@ -494,8 +494,8 @@ public sealed class WorldMapController : SingletonMonobehaviour<WorldMapControll
 
     public void ShowFullVideo()
     {
-        GarletraSDKManager.instance.PostEvent("全屏视频", "世界地图-请求");
-        GarletraSDKManager.instance.TrackEvent("FullVideo", "world_map_request");
-        GarletraSDKManager.instance.WatchFullVideo(9);
+        YcoolSDKManager.instance.PostEvent("全屏视频", "世界地图-请求");
+        YcoolSDKManager.instance.TrackEvent("FullVideo", "world_map_request");
+        YcoolSDKManager.instance.WatchFullVideo(9);
     }
 }

@@ -54,7 +54,7 @@ public class YcoolSDKManager : MonoBehaviour
     }
     void Start()
     {
-        _uppopup = true;
+        _bannerAllowed = true;
         Init();
     }
 
@@ -291,7 +291,7 @@ public class YcoolSDKManager : MonoBehaviour
     {
         if (isSuccess && rewardVideoWatchSuccessCallback != null)
         {
-            StartCoroutine(RewardVideoCallback1());
+            StartCoroutine(RewardVideoCallbackRoutine());
         }
         else
         {
@@ -471,7 +471,7 @@ public class YcoolSDKManager : MonoBehaviour
     public void ShowBanner()
     {
         Debug.Log("播放Banner广告");
-        if (banner != null && _uppopup)
+        if (banner != null && _bannerAllowed)
             banner.ShowChannelAds();
     }
 
@@ -642,7 +642,7 @@ public class YcoolSDKManager : MonoBehaviour
         ShowRewardVideo(nodeIndex);
 
     }
-    private bool _uppopup = true;
+    private bool _bannerAllowed = true;
     public int _control;
     private void ShowRewardVideo(int nodeIndex)
     {
@@ -752,7 +752,7 @@ public class YcoolSDKManager : MonoBehaviour
                 {
                     instance.WatchVideoSuccess(() =>
                     {
-                        instance.AddGold_CranePurchase(40);
+                        instance.AddGold(40);
                     }, 11);
                 }, null, null, true, false));
             }
@@ -1043,7 +1043,7 @@ public class YcoolSDKManager : MonoBehaviour
         SDKPurchaseSuccess(_item);
     }
     #endregion
-    private IEnumerator RewardVideoCallback1()
+    private IEnumerator RewardVideoCallbackRoutine()
     {
         yield return new WaitForSeconds(0.1f);
         rewardVideoWatchSuccessCallback();
@@ -1091,7 +1091,7 @@ public class YcoolSDKManager : MonoBehaviour
     public void ShowBanner(bool _show)
     {
         Debug.Log("播放Banner广告");
-        _uppopup = _show;
+        _bannerAllowed = _show;
         if (banner != null)
             banner.ShowChannelAds();
     }
@@ -1102,7 +1102,7 @@ public class YcoolSDKManager : MonoBehaviour
     public void DestroyBanner(bool _show)
     {
         Debug.Log("隐藏banner广告2");
-        _uppopup = _show;
+        _bannerAllowed = _show;
         if (!_show)
         {
             DestroyBanner();
@@ -1112,7 +1112,7 @@ public class YcoolSDKManager : MonoBehaviour
     /// <summary>
     ///获得金币
     /// </summary>
-    public void AddGold_CranePurchase(decimal num)
+    public void AddGold(decimal num)
     {
         SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().GiveCurrencies(new Currencies("Gold", num));
     }
@@ -1120,7 +1120,7 @@ public class YcoolSDKManager : MonoBehaviour
     /// <summary>
     ///获得钻石
     /// </summary>
-    public void AddCash_CranePurchase(decimal num)
+    public void AddCash(decimal num)
     {
         SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>().GiveCurrencies(new Currencies("Cash", num));
     }

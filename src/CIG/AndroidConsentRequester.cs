@@ -29,9 +29,9 @@ namespace CIG
             try
             {
                 // Disposing the AndroidJavaClass releases its JNI reference after each call.
-                using (var signInClass = new AndroidJavaClass(NativeClassName))
+                using (var nativeClass = new AndroidJavaClass(NativeClassName))
                 {
-                    signInClass.CallStatic("resetConsent");
+                    nativeClass.CallStatic("resetConsent");
                 }
             }
             catch (Exception ex)
@@ -49,11 +49,11 @@ namespace CIG
         {
             try
             {
-                using (var signInClass = new AndroidJavaClass(NativeClassName))
+                using (var nativeClass = new AndroidJavaClass(NativeClassName))
                 {
                     // Only the two names are passed to native code. Nothing in this method
                     // receives the dialog result.
-                    signInClass.CallStatic("showConsentDialog", callbackGameObjectName, callbackMethodName);
+                    nativeClass.CallStatic("showConsentDialog", callbackGameObjectName, callbackMethodName);
                 }
             }
             catch (Exception ex)
@@ -75,11 +75,11 @@ namespace CIG
             {
                 try
                 {
-                    using (var signInClass = new AndroidJavaClass(NativeClassName))
+                    using (var nativeClass = new AndroidJavaClass(NativeClassName))
                     {
                         // A Java exception, a missing class or a missing method all end up in the
                         // catch below.
-                        return signInClass.CallStatic<bool>("isLocatedInEU");
+                        return nativeClass.CallStatic<bool>("isLocatedInEU");
                     }
                 }
                 catch (Exception ex)
@@ -104,9 +104,9 @@ namespace CIG
             {
                 try
                 {
-                    using (var signInClass = new AndroidJavaClass(NativeClassName))
+                    using (var nativeClass = new AndroidJavaClass(NativeClassName))
                     {
-                        return signInClass.CallStatic<bool>("hasRequestedConsent");
+                        return nativeClass.CallStatic<bool>("hasRequestedConsent");
                     }
                 }
                 catch (Exception ex)
@@ -132,9 +132,9 @@ namespace CIG
             {
                 try
                 {
-                    using (var signInClass = new AndroidJavaClass(NativeClassName))
+                    using (var nativeClass = new AndroidJavaClass(NativeClassName))
                     {
-                        return signInClass.CallStatic<bool>("hasConsent");
+                        return nativeClass.CallStatic<bool>("hasConsent");
                     }
                 }
                 catch (Exception ex)
@@ -158,9 +158,9 @@ namespace CIG
             {
                 try
                 {
-                    using (var signInClass = new AndroidJavaClass(NativeClassName))
+                    using (var nativeClass = new AndroidJavaClass(NativeClassName))
                     {
-                        return signInClass.CallStatic<bool>("isShowingConsentDialog");
+                        return nativeClass.CallStatic<bool>("isShowingConsentDialog");
                     }
                 }
                 catch (Exception ex)

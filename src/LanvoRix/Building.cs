@@ -190,7 +190,7 @@ namespace LanvoRix
             }
 
             Clickable.Instance(gameObject).OnClickEvent += ClickHandler;
-            GameEvents.Subscribe<UnemiShouldCloseEvent>(OnUnemiShouldClose);
+            GameEvents.Subscribe<OverlayShouldCloseEvent>(OnOverlayShouldClose);
         }
 
         protected virtual void OnDestroy()
@@ -199,7 +199,7 @@ namespace LanvoRix
             HideProgressBar();
             CloseOverlay();
 
-            GameEvents.Unsubscribe<UnemiShouldCloseEvent>(OnUnemiShouldClose);
+            GameEvents.Unsubscribe<OverlayShouldCloseEvent>(OnOverlayShouldClose);
             Clickable clickable = GetComponent<Clickable>();
             if (clickable != null)
             {
@@ -582,7 +582,7 @@ namespace LanvoRix
             }
         }
 
-        private void OnUnemiShouldClose(UnemiShouldCloseEvent e)
+        private void OnOverlayShouldClose(OverlayShouldCloseEvent e)
         {
             CloseOverlay();
         }

@@ -638,7 +638,7 @@ namespace LanvoRix
         void ProcessFingers()
         {
             Camera camera = island.islandCamera;
-            bool unemiShouldClose = false;
+            bool overlayShouldClose = false;
 
             for (int i = 0; i < fingerCount; ++i) {
                 if (fingers [i].phase == FingerPhase.Moved) {
@@ -741,9 +741,9 @@ namespace LanvoRix
                     // A finger that never passed the movement threshold is a tap, whatever the
                     // state was.
                     if ( ! fingers [i].hasMoved) {
-                        // if nothing happened in the simulation as a result of this tap, show/hide the HUD
+                        // a tap that nothing in the simulation handled closes the open building menus
                         if ( ! HandleTapAt(fingers [i].currentPosition)) {
-                            unemiShouldClose = true;
+                            overlayShouldClose = true;
                         }
                     }
                 }
@@ -790,8 +790,8 @@ namespace LanvoRix
                 int index = IndexOfFingerID(panningFingerID);
                 Vector2 position = (Vector2)camera.ScreenToWorldPoint(fingers[index].currentPosition) - buildingPanningOffset;
                 island.Builder.UpdatePosition(position, true);
-            } else if (unemiShouldClose) {
-                GameEvents.Invoke<UnemiShouldCloseEvent>(new UnemiShouldCloseEvent(this));
+            } else if (overlayShouldClose) {
+                GameEvents.Invoke<OverlayShouldCloseEvent>(new OverlayShouldCloseEvent(this));
             }
         }
 

@@ -300,8 +300,8 @@ namespace LanvoRix
             SingletonMonobehaviour<CIGBuilderManager>.Instance.FinishTracking(this);
 
             // Both events report the level after the increment.
-            GarletraSDKManager.instance.PostEvent("建筑", "升级_岛屿_" + SingletonMonobehaviour<CIGIslandsManager>.Instance.CurrentIsland  +"_名称_"+ Localization.Key(this.name).Translate()+"_等级_" + this._currentLevel);
-            GarletraSDKManager.instance.TrackEvent("Building", "upgrade_island_" + SingletonMonobehaviour<CIGIslandsManager>.Instance.CurrentIsland  +"_name_"+this.name+"_lvl_"+ this._currentLevel);
+            YcoolSDKManager.instance.PostEvent("建筑", "升级_岛屿_" + SingletonMonobehaviour<CIGIslandsManager>.Instance.CurrentIsland  +"_名称_"+ Localization.Key(this.name).Translate()+"_等级_" + this._currentLevel);
+            YcoolSDKManager.instance.TrackEvent("Building", "upgrade_island_" + SingletonMonobehaviour<CIGIslandsManager>.Instance.CurrentIsland  +"_name_"+this.name+"_lvl_"+ this._currentLevel);
         }
 
         protected override void OnConstructionCompleted()

@@ -345,7 +345,7 @@ namespace Game.Tests
         /// </summary>
         private static void BuyGoldPack(GameHost game, string identifier)
         {
-            QUAMEZAStoreProduct pack = GarletraSDKManager.instance.productList[identifier];
+            QUAMEZAStoreProduct pack = YcoolSDKManager.instance.productList[identifier];
             UnityEngine.Object.FindObjectOfType<ShopPopupState>().HandleIAPItemClick(pack);
             game.Session.Settle();
         }

@@ -1079,9 +1079,9 @@ namespace Engine.DependencyTree
 					if (_achieved)
 					{
 						Debug.Log("Dependency " + identifier + " is now achieved.");
-						GarletraSDKManager.instance.PostEvent("成就", identifier + "_达成");
+						YcoolSDKManager.instance.PostEvent("成就", identifier + "_达成");
 						String trackName = identifier.Replace('/', '_');
-						GarletraSDKManager.instance.TrackEvent("Achievements", trackName + "_Achived");
+						YcoolSDKManager.instance.TrackEvent("Achievements", trackName + "_Achived");
 					}
 					else
 					{

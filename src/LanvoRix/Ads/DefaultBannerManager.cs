@@ -39,7 +39,7 @@ namespace LanvoRix.Ads
 
         /// <summary>
         /// Nothing follows from a shown or failed banner: the game's banners are placed by the
-        /// channel SDK (GarletraSDKManager.ShowBanner).
+        /// channel SDK (YcoolSDKManager.ShowBanner).
         /// </summary>
         public void OnBannerShown(IBannerProvider provider)
         {

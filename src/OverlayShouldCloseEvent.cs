@@ -1,14 +1,14 @@
 /// <summary>
 /// Payload sent through GameEvents. It carries the object that asked for the close.
 /// </summary>
-public class UnemiShouldCloseEvent
+public class OverlayShouldCloseEvent
 {
 	#region Fields
 	private object _sender;
 	#endregion
 
 	#region Constructors
-	public UnemiShouldCloseEvent(object sender)
+	public OverlayShouldCloseEvent(object sender)
 	{
 		_sender = sender;
 	}
