@@ -47,7 +47,7 @@ public sealed class CIGDailyQuestManager : SingletonMonobehaviour<CIGDailyQuestM
             _daysPassed = -1;
         } else {
             // The stored value is boxed, so it is cast back to int.
-            _daysPassed = (int)storageRoot.Get(DaysPassedKey, (object)0);
+            _daysPassed = (int)storageRoot.Get(DaysPassedKey, 0);
         }
         List<object> activeQuestsIDs = (List<object>)storageRoot.Get(ActiveQuestsKey,
                                                                          new List<object>());

@@ -142,8 +142,8 @@ public class CIGDropChestManager : MonoBehaviour
             {
                 var gridElement = grid[u, v];
 
-                // Skips tiles with Type 0 or below, Type 3, and tiles that already hold something.
-                if (gridElement.Type <= 0 || gridElement.Type == 3 || gridElement.Tile != null)
+                // Skips cells with no land or with grass, and cells that already hold something.
+                if (gridElement.Type <= GridTypes.empty || gridElement.Type == (int)CIGEnums.SurfaceType.Grass || gridElement.Tile != null)
                 {
                     continue;
                 }

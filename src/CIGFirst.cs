@@ -14,7 +14,7 @@ public class CIGFirst : MonoBehaviour
             ServiceLocator.RegistorServiceObject<IScheduler> (new UnityScheduler ());
         }
         CIGSettings.Instance.SwitchLanguage (CIGSettings.Instance.CultureIdentifier);
-        // -1 is SleepTimeout.NeverSleep, which keeps the screen on.
-        Screen.sleepTimeout = -1;
+        // Keeps the screen on.
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
     }
 }

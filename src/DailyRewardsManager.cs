@@ -76,8 +76,8 @@ public sealed class DailyRewardsManager : SingletonMonobehaviour<DailyRewardsMan
         }
 
         UpdateStreak(today);
-        int streakIndex = (int)_state.Get(StreakIndexKey, (object)0);
-        int dayIndex = (int)_state.Get(DayIndexKey, (object)0);
+        int streakIndex = (int)_state.Get(StreakIndexKey, 0);
+        int dayIndex = (int)_state.Get(DayIndexKey, 0);
         DailyReward reward = DailyRewardsProperties.Instance.GetStreak(streakIndex)[dayIndex];
 
         _state[DayIndexKey] = dayIndex + 1;
@@ -107,8 +107,8 @@ public sealed class DailyRewardsManager : SingletonMonobehaviour<DailyRewardsMan
         }
 
         UpdateStreak(today);
-        int streakIndex = (int)_state.Get(StreakIndexKey, (object)0);
-        int dayIndex = (int)_state.Get(DayIndexKey, (object)0);
+        int streakIndex = (int)_state.Get(StreakIndexKey, 0);
+        int dayIndex = (int)_state.Get(DayIndexKey, 0);
         _offeredDay = today;
         PopupManager.Instance.RequestPopup(new DailyRewardPopupRequest(DailyRewardsProperties.Instance.GetStreak(streakIndex), dayIndex));
     }
@@ -120,8 +120,8 @@ public sealed class DailyRewardsManager : SingletonMonobehaviour<DailyRewardsMan
     private void UpdateStreak(Daily.Day today)
     {
         Daily.Day lastCollected = _state.Get(LastCollectedDayKey, null) as Daily.Day;
-        int streakIndex = (int)_state.Get(StreakIndexKey, (object)0);
-        int dayIndex = (int)_state.Get(DayIndexKey, (object)0);
+        int streakIndex = (int)_state.Get(StreakIndexKey, 0);
+        int dayIndex = (int)_state.Get(DayIndexKey, 0);
 
         if (lastCollected != null && (today.UtcDate - lastCollected.UtcDate).TotalDays > 1)
         {

@@ -12,7 +12,7 @@ public class TimeAdEffect : AdEffect
     /// </summary>
     protected override void StartEffect()
     {
-        Timing.Instance.SetGameScale(TimeScaleIncreaseTo, TimeScaleIncreaseTo);
+        Timing.Instance.SetGameScale(TimeScaleIncreaseTo, AnimationTimeScaleMultiplier);
         CIGAutoSaver.Instance.LeaveGame += OnLeaveGame;
         CIGAutoSaver.Instance.ReturnToGame += OnReturnToGame;
         CIGVisitingIslandsManager.Instance.StartVisitingIslandEvent += OnLeaveGame;
@@ -43,6 +43,6 @@ public class TimeAdEffect : AdEffect
 
     private void OnReturnToGame()
     {
-        Timing.Instance.SetGameScale(TimeScaleIncreaseTo, TimeScaleIncreaseTo);
+        Timing.Instance.SetGameScale(TimeScaleIncreaseTo, AnimationTimeScaleMultiplier);
     }
 }

@@ -28,7 +28,7 @@ namespace CIGMigrator {
             // With no stored StartTicks, the elapsed term below is zero; with no BaseTime, it
             // counts from 0.
             var startTicks = timingDict.GetLong(StartTicksKey, DateTime.UtcNow.Ticks);
-            var baseTime = timingDict.GetLong(BaseTimeKey, (long)0);
+            var baseTime = timingDict.GetLong(BaseTimeKey, 0);
 
             for (int i = 0, l = IslandKeys.Length; i < l; i++) {
                 var islandKey = IslandKeys[i];

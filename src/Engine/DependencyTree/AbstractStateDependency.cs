@@ -167,10 +167,10 @@ namespace Engine.DependencyTree
 				try
 				{
 					min = minValue.Length > 0 ? getInt(minValue) : int.MinValue;
-					// AllChildrenAchieved stands for "not set". An explicit value equal to it is
+					// int.MaxValue stands for "not set". An explicit value equal to it is
 					// treated as absent.
-					max = maxValue.Length > 0 ? getInt(maxValue) : Dependency.AllChildrenAchieved;
-					equals = equalsValue.Length > 0 ? getInt(equalsValue) : Dependency.AllChildrenAchieved;
+					max = maxValue.Length > 0 ? getInt(maxValue) : int.MaxValue;
+					equals = equalsValue.Length > 0 ? getInt(equalsValue) : int.MaxValue;
 				}
 				catch
 				{
@@ -179,7 +179,7 @@ namespace Engine.DependencyTree
 				}
 				
 				// Priority follows CheckValue: eq first, then min, then max.
-				if (equals != Dependency.AllChildrenAchieved)
+				if (equals != int.MaxValue)
 				{
 					return equals;
 				}
@@ -189,7 +189,7 @@ namespace Engine.DependencyTree
 					return min;
 				}
 
-				if (max != Dependency.AllChildrenAchieved)
+				if (max != int.MaxValue)
 				{
 					return max;
 				}
@@ -253,10 +253,10 @@ namespace Engine.DependencyTree
 				else if (newValue is int)
 				{
 					int min = minValue.Length > 0 ? getInt(minValue) : int.MinValue;
-					int max = maxValue.Length > 0 ? getInt(maxValue) : Dependency.AllChildrenAchieved;
-					int equals = equalsValue.Length > 0 ? getInt(equalsValue) : Dependency.AllChildrenAchieved;
+					int max = maxValue.Length > 0 ? getInt(maxValue) : int.MaxValue;
+					int equals = equalsValue.Length > 0 ? getInt(equalsValue) : int.MaxValue;
 
-					if (equals != Dependency.AllChildrenAchieved)
+					if (equals != int.MaxValue)
 					{
 						// When eq is given, min and max are ignored.
 						isAchieved = (int) newValue == equals;
@@ -400,7 +400,7 @@ namespace Engine.DependencyTree
 				{
 					// The handler is attached only once, and only if a state exists when OnStart
 					// runs. There is no later retry.
-					state.ValueChangedEvent += new AbstractState<T>.ValueChangedHandler(StateValueChanged);
+					state.ValueChangedEvent += StateValueChanged;
 					_listening = true;
 				}
 			}

@@ -191,8 +191,8 @@ namespace Engine.DependencyTree
                     // The bounds are parsed as int whatever the value type is. A non-integer bound
                     // such as "2.5" throws here, and the result is 0.
                     min = (minString.Length > 0) ? int.Parse(minString, CultureInfo.InvariantCulture) : int.MinValue;
-                    max = (maxString.Length > 0) ? int.Parse(maxString, CultureInfo.InvariantCulture) : AllChildrenAchieved;
-                    eq = (eqString.Length > 0) ? int.Parse(eqString, CultureInfo.InvariantCulture) : AllChildrenAchieved;
+                    max = (maxString.Length > 0) ? int.Parse(maxString, CultureInfo.InvariantCulture) : int.MaxValue;
+                    eq = (eqString.Length > 0) ? int.Parse(eqString, CultureInfo.InvariantCulture) : int.MaxValue;
                 }
                 catch
                 {
@@ -200,7 +200,7 @@ namespace Engine.DependencyTree
                 }
 
                 // Priority is eq, then min, then max. The result is 0 when none is set.
-                if (eq != AllChildrenAchieved)
+                if (eq != int.MaxValue)
                 {
                     return eq;
                 }
@@ -208,7 +208,7 @@ namespace Engine.DependencyTree
                 {
                     return min;
                 }
-                if (max != AllChildrenAchieved)
+                if (max != int.MaxValue)
                 {
                     return max;
                 }
@@ -263,11 +263,11 @@ namespace Engine.DependencyTree
                     }
 
                     int min = (minString.Length > 0) ? int.Parse(minString, CultureInfo.InvariantCulture) : int.MinValue;
-                    int max = (maxString.Length > 0) ? int.Parse(maxString, CultureInfo.InvariantCulture) : AllChildrenAchieved;
-                    int eq = (eqString.Length > 0) ? int.Parse(eqString, CultureInfo.InvariantCulture) : AllChildrenAchieved;
+                    int max = (maxString.Length > 0) ? int.Parse(maxString, CultureInfo.InvariantCulture) : int.MaxValue;
+                    int eq = (eqString.Length > 0) ? int.Parse(eqString, CultureInfo.InvariantCulture) : int.MaxValue;
                     // When eq is set, it overrides min and max. An empty min or max leaves that
                     // side open.
-                    if (eq != AllChildrenAchieved)
+                    if (eq != int.MaxValue)
                     {
                         achieved = (value == eq);
                     }

@@ -272,8 +272,7 @@ namespace Engine.DependencyTree {
 			// is stored in the tree's persistent storage, so a new node reuses whatever was saved
 			// under its identifier.
 			object[] parameters = new object[] { identifier, GetDependencyPersistentState(identifier), properties, _communicator };
-			Dependency dependency = (Dependency) constructor.Invoke(parameters);
-			return dependency;
+			return (Dependency) constructor.Invoke(parameters);
 		}
 
 		/// <summary>
