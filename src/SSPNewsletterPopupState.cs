@@ -43,7 +43,7 @@ public class SSPNewsletterPopupState : PopupBaseState
             return;
         }
 
-        StartCoroutine(SubscribeRoutine(email));
+        CloudRequestRunner.StartCoroutine(SubscribeRoutine(email));
     }
 
     private IEnumerator SubscribeRoutine(string email)
